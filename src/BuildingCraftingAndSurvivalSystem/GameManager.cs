@@ -1,7 +1,5 @@
 using UnityEngine;
 using UMA.CharacterSystem;
-using CrocTerrain;
-using UnityStandardAssets.ImageEffects;
 using UnityEngine.InputSystem;
 
 namespace BuildingCraftingAndSurvivalSystem
@@ -14,7 +12,7 @@ namespace BuildingCraftingAndSurvivalSystem
     {
         public static GameManager Instance;
         [Header("Controller Type")]
-        public ControllerType controllerType = ControllerType.Keyboard;
+        public ControllerType controllerType = ControllerType.PC;
         [Header("TPS Camera")]
         public GameObject MainCamera_TPS;
         [Header("Item Database (assign in Inspector)")]
@@ -191,7 +189,7 @@ namespace BuildingCraftingAndSurvivalSystem
             Time.timeScale = 1;
             // Keyboard play locks and hides the cursor for mouse look; any other controller type
             // leaves it free and visible.
-            if (controllerType == ControllerType.Keyboard)
+            if (controllerType == ControllerType.PC)
             {
                 Cursor.visible = false;
                 Cursor.lockState = CursorLockMode.Locked;
@@ -225,11 +223,11 @@ namespace BuildingCraftingAndSurvivalSystem
         public void ShakeTheCamera(float intensity)
         {
 
-            if (SurvivalTPSCamera.Instance != null)
+            if (AdvancedTPSCamera.Instance != null)
             {
                 // The camera reads the impulse itself; without a camera instance the shake is
                 // skipped.
-                SurvivalTPSCamera.Instance.fCamShakeImpulse = intensity;
+                AdvancedTPSCamera.Instance.fCamShakeImpulse = intensity;
             }
         }
 

@@ -29,7 +29,7 @@ namespace Evmenia.Player
         private void Update()
         {
             if (animator == null) { animator = GetComponentInChildren<Animator>(true); if (animator == null) return; }
-            var requiredController = human != null && human.sex == CharacterSex.Female ? femaleController : maleController;
+            var requiredController = human != null && human.sex == ProceduralHuman.BodySex.Woman ? femaleController : maleController;
             if (requiredController != null && animator.runtimeAnimatorController != requiredController)
             {
                 animator.runtimeAnimatorController = requiredController;

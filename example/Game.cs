@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using BuildingCraftingAndSurvivalSystem;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The host's part: registers the scenes, runs frames and turns a person's command lines into
+    /// input, then prints what a screenshot would show.
+    /// </summary>
+    public static class Game
+    {
+        public const float FramesPerSecond = 30f;
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+
+        /// <summary>
+        /// Builds the scene list in build-index order and loads the named scene.
+        /// </summary>
+        public static void Boot(string scene, bool mobile = false)
+        {
+            Host.Reset();
+            Scenes.Mobile = mobile;
+            Host.RegisterScene("MainMenu", Scenes.BuildMainMenu);
+            Host.RegisterScene("EvmeniaSurvivalTutorialBase", Scenes.BuildGame);
+            Host.RegisterScene("Evmenia", Scenes.BuildEvmenia);
+            Host.LoadScene(scene);
+            Frame();
+        }
+
+        static void Frame() => Host.Frame(1f / FramesPerSecond);
+
+        /// <summary>
+        /// Runs one command line and returns what it prints.
+        /// </summary>
+        public static string Do(string line)
+        {
+            string[] a = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (a.Length == 0) return "";
+            string rest = line.Trim().Substring(a[0].Length).Trim();
+            switch (a[0].ToLowerInvariant())
+            {
+                case "run":
+                    Host.Run(F(a[1]), FramesPerSecond);
+                    return "";
+                case "press":
+                    HostInput.SetKey(Key(a[1]), true); Frame();
+                    HostInput.SetKey(Key(a[1]), false); Frame();
+                    return "";
+                case "hold":
+                    HostInput.SetKey(Key(a[1]), true); Frame();
+                    return "";
+                case "release":
+                    HostInput.SetKey(Key(a[1]), false); Frame();
+                    return "";
+                case "click":
+                    HostInput.SetMouseButton(Btn(a), true); Frame();
+                    HostInput.SetMouseButton(Btn(a), false); Frame();
+                    return "";
+                case "mousedown":
+                    HostInput.SetMouseButton(Btn(a), true); Frame();
+                    return "";
+                case "mouseup":
+                    HostInput.SetMouseButton(Btn(a), false); Frame();
+                    return "";
+                case "mouse":
+                    HostInput.MoveMouse(new Vector2(F(a[1]), F(a[2]))); Frame();
+                    return "";
+                case "scroll":
+                    HostInput.Scroll(new Vector2(0f, F(a[1]))); Frame();
+                    return "";
+                case "button":
+                    return ClickButton(rest);
+                case "gui":
+                    GUI.HostClick(rest); Frame();
+                    return "";
+                case "type":
+                    GUI.HostType(rest); Frame();
+                    return "";
+                case "slider":
+                    GUI.HostSlider(int.Parse(a[1], Inv), F(a[2])); Frame();
+                    return "";
+                case "slot":
+                    return ClickSlot(a[1], int.Parse(a[2], Inv), a.Length > 3 ? a[3] : "left");
+                case "drag":
+                    return Drag(a[1], int.Parse(a[2], Inv), a.Length > 4 ? a[3] : null, a.Length > 4 ? int.Parse(a[4], Inv) : -1);
+                case "stick":
+                    return Stick(a);
+                case "screen":
+                    return Screen();
+                default:
+                    return "unknown command: " + a[0];
+            }
+        }
+
+        static float F(string s) => float.Parse(s, Inv);
+
+        static KeyCode Key(string name)
+        {
+            if (name.Length == 1 && char.IsDigit(name[0])) name = "Alpha" + name;
+            return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+        }
+
+        static int Btn(string[] a) => a.Length < 2 || a[1] == "left" ? 0 : a[1] == "right" ? 1 : 2;
+
+        static IEnumerable<T> Live<T>() where T : Component =>
+            Host.Objects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>());
+
+        /// <summary>
+        /// Clicks an active, interactable UI button by its object name, as a tap or mouse click on
+        /// it would.
+        /// </summary>
+        static string ClickButton(string name)
+        {
+            Button b = Live<Button>().FirstOrDefault(x => x.gameObject.name == name);
+            if (b == null) return "no button on screen: " + name;
+            if (!b.interactable) return "button is disabled: " + name;
+            var data = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = HostInput.MousePosition };
+            foreach (var h in b.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
+            b.onClick.Invoke();
+            foreach (var h in b.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            Frame();
+            return "";
+        }
+
+        /// <summary>
+        /// The slot objects of one panel, in order: inventory, hotbar, chest (the chest's own slots),
+        /// chestinv (the player's slots in the chest panel), merchant, crafting.
+        /// </summary>
+        static List<GameObject> Slots(string panel)
+        {
+            UIManager ui = UIManager.Instance;
+            Transform box = panel switch
+            {
+                "inventory" => ui.InventorySlotContainer,
+                "hotbar" => ui.HotbarContainer,
+                "chest" => ui.ChestStorageContainer,
+                "chestinv" => ui.ChestPlayerInventoryContainer,
+                "merchant" => ui.MerchantItemContainer,
+                "crafting" => ui.CraftingSlotContainer,
+                _ => null,
+            };
+            var list = new List<GameObject>();
+            if (box == null || !box.gameObject.activeInHierarchy) return list;
+            foreach (Transform child in box)
+                if (child != null && child.gameObject.activeSelf) list.Add(child.gameObject);
+            return list;
+        }
+
+        static PointerEventData Pointer(PointerEventData.InputButton button, int clicks, GameObject drag = null) =>
+            new PointerEventData(null) { button = button, clickCount = clicks, position = HostInput.MousePosition, pointerDrag = drag };
+
+        /// <summary>
+        /// left, right or double click on slot i; a slot that holds a button (merchant, crafting)
+        /// has that button clicked.
+        /// </summary>
+        static string ClickSlot(string panel, int i, string how)
+        {
+            List<GameObject> slots = Slots(panel);
+            if (i < 0 || i >= slots.Count) return $"no slot {i} in {panel}";
+            GameObject go = slots[i];
+            Button inner = go.GetComponentInChildren<Button>();
+            if (go.GetComponent<IPointerClickHandler>() == null && inner != null)
+            {
+                if (!inner.interactable) return "button is disabled";
+                inner.onClick.Invoke();
+                Frame();
+                return "";
+            }
+            var button = how == "right" ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left;
+            int clicks = how == "double" ? 2 : 1;
+            for (int c = 1; c <= clicks; c++)
+            {
+                foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(Pointer(button, c));
+                Frame();
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Drags slot i of one panel onto slot j of another, or, without a target, out onto the
+        /// world. The EventSystem's order: begin drag, drag, drop on the target, end drag.
+        /// </summary>
+        static string Drag(string panel, int i, string toPanel, int j)
+        {
+            List<GameObject> from = Slots(panel);
+            if (i < 0 || i >= from.Count) return $"no slot {i} in {panel}";
+            GameObject src = from[i];
+            GameObject dst = null;
+            if (toPanel != null)
+            {
+                List<GameObject> to = Slots(toPanel);
+                if (j < 0 || j >= to.Count) return $"no slot {j} in {toPanel}";
+                dst = to[j];
+            }
+            var data = Pointer(PointerEventData.InputButton.Left, 0, src);
+            foreach (var h in src.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
+            foreach (var h in src.GetComponents<IDragHandler>()) h.OnDrag(data);
+            if (dst != null)
+                foreach (var h in dst.GetComponents<IDropHandler>()) h.OnDrop(data);
+            if (src != null)
+                foreach (var h in src.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            Frame();
+            return "";
+        }
+
+        /// <summary>
+        /// Touches the on-screen stick at (x, y) in -1..1 of its radius, or lifts the finger
+        /// ("stick off").
+        /// </summary>
+        static string Stick(string[] a)
+        {
+            SimpleJoystick stick = Live<SimpleJoystick>().FirstOrDefault();
+            if (stick == null) return "no stick on screen";
+            Vector3 c = stick.transform.position;
+            if (a[1] == "off")
+            {
+                stick.OnPointerUp(Pointer(PointerEventData.InputButton.Left, 0));
+            }
+            else
+            {
+                float r = stick.Radius;
+                var data = Pointer(PointerEventData.InputButton.Left, 0);
+                data.position = new Vector2(c.x + F(a[1]) * r, c.y + F(a[2]) * r);
+                stick.OnPointerDown(data);
+                stick.OnDrag(data);
+            }
+            Frame();
+            return "";
+        }
+
+        /// <summary>
+        /// What a screenshot would show: the open panels, the UI texts and bar fills by object
+        /// name, what OnGUI drew, the cursor and the world objects in view.
+        /// </summary>
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            sb.Append($"== {UnityEngine.SceneManagement.SceneManager.GetActiveScene().name}  t={Time.time.ToString("0.0", Inv)}s");
+            sb.AppendLine($"  cursor: {(Cursor.visible ? "visible" : "hidden")} {Cursor.lockState}");
+            var panels = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<RectTransform>() != null &&
+                                                 (g.name.EndsWith("Panel") || g.name.EndsWith("HUD"))).Select(g => g.name);
+            sb.AppendLine("panels: " + string.Join(", ", panels));
+            foreach (Text t in Live<Text>())
+                if (!string.IsNullOrEmpty(t.text) && t.enabled)
+                    sb.AppendLine($"  {t.gameObject.name}: {t.text.Replace("\n", " | ")}");
+            foreach (Image img in Live<Image>())
+                if (img.enabled && img.gameObject.name.EndsWith("Fill"))
+                    sb.AppendLine($"  {img.gameObject.name}: {img.fillAmount.ToString("0.00", Inv)}");
+            foreach (Button b in Live<Button>())
+                sb.Append($"[{b.gameObject.name}{(b.interactable ? "" : " (off)")}] ");
+            sb.AppendLine();
+            if (GUI.Drawn.Count > 0)
+                sb.AppendLine("gui: " + string.Join(" / ", GUI.Drawn));
+            Camera cam = Camera.main;
+            if (cam != null)
+            {
+                Vector3 p = cam.transform.position, f = cam.transform.forward;
+                sb.AppendLine($"camera at {V(p)} looking {V(f)}");
+                var seen = Host.Objects
+                    .Where(g => g.activeInHierarchy && g.GetComponent<RectTransform>() == null &&
+                                (g.GetComponent<Renderer>() != null || g.GetComponent<Collider>() != null))
+                    .Select(g => (g, d: Vector3.Distance(p, g.transform.position)))
+                    .Where(x => x.d < 60f && Vector3.Dot(x.g.transform.position - p, f) > 0f)
+                    .OrderBy(x => x.d).Take(30);
+                foreach (var (g, d) in seen)
+                    sb.AppendLine($"  {g.name} at {V(g.transform.position)}");
+            }
+            return sb.ToString();
+        }
+
+        static string V(Vector3 v) => string.Format(Inv, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using UnityEngine;
+
+namespace Example
+{
+    /// <summary>
+    /// dotnet run --project example -- [MainMenu|EvmeniaSurvivalTutorialBase|Evmenia] [--mobile]
+    /// then one command a line on standard input (README lists them).
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            string scene = "MainMenu";
+            bool mobile = false;
+            foreach (string arg in args)
+            {
+                if (arg == "--mobile") mobile = true;
+                else scene = arg;
+            }
+            Game.Boot(scene, mobile);
+            Console.Write(Game.Screen());
+            string line;
+            while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+            {
+                if (line.Trim() == "quit") break;
+                Console.Write(Game.Do(line));
+            }
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,157 @@
+// Stand-in for the Unity engine (not Unity's code): record-only renderers, meshes, materials, shaders, textures, sprites, fonts, lights, RenderSettings.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public class Renderer : Component
+    {
+        Material shared;
+        bool own;
+
+        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
+
+        /// Like Unity, the first read gives this renderer its own copy of the shared material.
+        public Material material
+        {
+            get
+            {
+                if (!own)
+                {
+                    shared = shared == null ? new Material((Shader)null) { name = "Default-Material" } : new Material(shared);
+                    shared.name += " (Instance)";
+                    own = true;
+                }
+                return shared;
+            }
+            set => sharedMaterial = value;
+        }
+
+        /// A unit cube's world box: the transform's position and lossy scale, rotation left out.
+        public Bounds bounds
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                return new Bounds(transform.position, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
+            }
+        }
+    }
+
+    public class MeshRenderer : Renderer { }
+
+    public class SkinnedMeshRenderer : Renderer { }
+
+    public class Mesh : Object { }
+
+    public class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
+    }
+
+    public class Shader : Object
+    {
+        Shader() { }
+
+        /// Any name gives a shader of that name (there is no shader library to miss).
+        public static Shader Find(string name) => new Shader { name = name };
+    }
+
+    public class Material : Object
+    {
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+
+        public Material(Shader shader) { this.shader = shader; }
+
+        public Material(Material source)
+        {
+            shader = source.shader;
+            color = source.color;
+            name = source.name;
+            foreach (var p in source.floats) floats[p.Key] = p.Value;
+        }
+
+        public Shader shader { get; set; }
+        public Color color { get; set; } = Color.white;
+        public void SetFloat(string name, float value) => floats[name] = value;
+        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
+    }
+
+    public class Texture : Object
+    {
+        public int width { get; protected set; }
+        public int height { get; protected set; }
+        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
+    }
+
+    public class Texture2D : Texture
+    {
+        static Texture2D white;
+        readonly Color[] pixels;
+
+        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
+
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
+        {
+            this.width = width;
+            this.height = height;
+            pixels = new Color[width * height];
+        }
+
+        public static Texture2D whiteTexture
+        {
+            get
+            {
+                if (white != null) return white;
+                white = new Texture2D(4, 4) { name = "UnityWhite" };
+                for (int i = 0; i < 16; i++) white.pixels[i] = Color.white;
+                return white;
+            }
+        }
+
+        // Pixels outside the texture are ignored.
+        public void SetPixel(int x, int y, Color color)
+        {
+            if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
+        }
+
+        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+
+        public void Apply() { }
+    }
+
+    public sealed class Sprite : Object { }
+
+    public class Font : Object
+    {
+        public Font() { }
+        public Font(string name) { this.name = name; }
+    }
+
+    public class Light : Behaviour
+    {
+        public float intensity = 1f;
+        public Color color = Color.white;
+    }
+
+    public static class RenderSettings
+    {
+        static Material sky;
+        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f);
+        public static float ambientIntensity { get; set; } = 1f;
+
+        /// A scene starts with Unity's default skybox material.
+        public static Material skybox
+        {
+            get => sky ??= new Material(Shader.Find("Skybox/Procedural")) { name = "Default-Skybox" };
+            set => sky = value;
+        }
+    }
+}
