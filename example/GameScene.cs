@@ -7,15 +7,22 @@ using UnityEngine.AI;
 namespace Example
 {
     // Scene 1, EvmeniaSurvivalTutorialBase: the world and systems (GameUi.cs builds the UI).
-    // The player stands at (0,0,0) facing +z, the camera behind him. Where things stand:
-    //   Chest      (0, 0.5, 2.2)   straight ahead: press E.
-    //   Merchant   (-1.6, 1, 1.6)  ahead-left
-    //   Door       (1.6, 1.1, 1.6) ahead-right
-    //   Tree       (3.5, 1.5, -2)  needs the Axe; Rock (-3.5, 0.5, -2) needs the Pickaxe
-    //   WildNPC    (3.5, 0.9, -6); enemy Soldier (-3.5, 0.9, -6)
-    //   CoinBag, Apple, Axe lying at (6, 0.2, 3), (7, 0.2, 3), (8, 0.2, 3)
-    //   Swim water (-8, 0.5, -8), 6 x 6; GainScript (0, 0, -8) spreads a pickup at sunrise and sunset
-    //   HUD button SleepButton sleeps to the next morning.
+    // The player stands at (0,0,0) facing +z, the camera 4 m behind him; `mouse X 0` turns the
+    // camera by X * 0.15 degrees (600 = a quarter turn right). A ring around the spawn is reached
+    // by turning only (hits wait 0.7 s after the start): E uses what the view centre points at
+    // within 2.8 m, a left click hits what it points at within about 1.5 m.
+    //   Chest    (0, 0.6, 2.2)     ahead          E
+    //   Merchant (-1.6, 1, 1.6)    mouse -300 0   E; sells Wood, Stone, walls, food, gear, bow, arrows
+    //   Door     (1.6, 1.1, 1.6)   mouse 300 0    E; its DoorHandle moves when it swings
+    //   Tree     (1.7, 1.5, 0)     mouse 600 0    needs the Axe, drops Wood (60 HP)
+    //   Rock     (-1.7, 0.8, 0)    mouse -600 0   needs the Pickaxe, drops Stone
+    //   WildNPC  (1.1, 0.9, -1.1)  mouse 900 0    20 HP
+    //   Soldier  (-1.1, 0.9, -1.1) mouse -900 0   enemy, 30 HP
+    // Behind, 2.8 to 3.2 m: a CoinBag (50 coins), an Apple and an Axe; `hold S`, `run 0.4`,
+    // `release S`, `run 1` brings them flying in, then `hold W`, `run 0.4`, `release W` walks back.
+    // Swim water from z -9 to -13 (mouse 1200 0, hold W, run 2.2). A GainScript at (-3, 0, 4)
+    // throws up an Apple or Wood at sunset (21:00, a minute into a new game) and sunrise; the
+    // HUD's SleepButton sleeps to the next morning.
     public static partial class Scenes
     {
         const int GroundLayer = 8, InteractLayer = 9, HitLayer = 10, PlaceLayer = 11, PlayerLayer = 12, ItemLayer = 13;
@@ -68,8 +75,9 @@ namespace Example
                 d.buyPrice = buy;
                 d.sellPrice = buy / 2;
             }
-            Stack(ItemType.Wood, 0, 2);
-            Stack(ItemType.Stone, 0, 2);
+            Stack(ItemType.Wood, 3, 2);
+            Stack(ItemType.Stone, 3, 2);
+            Stack(ItemType.WoodWall, 5, 2);
             Stack(ItemType.Apple, 5, 2);
             Stack(ItemType.Arrow, 2, 1);
             items[ItemType.Apple].isEatable = true;
@@ -88,8 +96,6 @@ namespace Example
             items[ItemType.Helmet].armorReduction = 20f;
             items[ItemType.ChestArmor].armorReduction = 30f;
             items[ItemType.WoodWall].isPlaceable = true;
-            items[ItemType.WoodWall].isStackable = true;
-            items[ItemType.WoodWall].buyable = true;
 
             foreach (ItemData d in items.Values)
                 if (d.itemType != ItemType.WoodWall) d.worldPrefab = Pickup(d, pr);
@@ -99,7 +105,10 @@ namespace Example
             bow.itemData = items[ItemType.Bow];
             bow.projectilePrefab = items[ItemType.Arrow].worldPrefab;
             bow.aimLayerMask = (1 << 0) | (1 << GroundLayer) | (1 << InteractLayer) | (1 << HitLayer) | (1 << PlaceLayer);
-            GameObject wall = Block("WoodWall", Vector3.zero, new Vector3(1f, 2f, 0.2f), PlaceLayer, "Untagged", pr);
+            // The wall's pivot is its foot, so it stands on the aimed ground point.
+            GameObject wall = Obj("WoodWall", pr);
+            wall.layer = PlaceLayer;
+            Block("WallPanel", new Vector3(0f, 1f, 0f), new Vector3(1f, 2f, 0.2f), PlaceLayer, "Untagged", wall.transform);
             wall.AddComponent<PlaceableObject>().itemType = ItemType.WoodWall;
             wall.GetComponent<PlaceableObject>().prefabName = "WoodWall";
             items[ItemType.WoodWall].worldPrefab = wall;
@@ -119,9 +128,9 @@ namespace Example
             gmGo.SetActive(true);
 
             var crafting = gm.gameObject.AddComponent<CraftingSystem>();
-            crafting.recipes.Add(Recipe(ItemType.StoneAxe, 1, (ItemType.Wood, 2), (ItemType.Stone, 2)));
-            crafting.recipes.Add(Recipe(ItemType.StonePickaxe, 1, (ItemType.Wood, 2), (ItemType.Stone, 3)));
-            crafting.recipes.Add(Recipe(ItemType.WoodWall, 1, (ItemType.Wood, 2)));
+            crafting.recipes.Add(Recipe(ItemType.WoodWall, 1, (ItemType.Wood, 1)));
+            crafting.recipes.Add(Recipe(ItemType.StoneAxe, 1, (ItemType.Wood, 1), (ItemType.Stone, 1)));
+            crafting.recipes.Add(Recipe(ItemType.StonePickaxe, 1, (ItemType.Wood, 1), (ItemType.Stone, 2)));
             crafting.recipes.Add(Recipe(ItemType.Arrow, 5, (ItemType.Wood, 1), (ItemType.Stone, 1)));
 
             var audio = gm.gameObject.AddComponent<AudioManager>();
@@ -175,20 +184,17 @@ namespace Example
 
             GameObject camGo = Obj("Main Camera");
             camGo.tag = "MainCamera";
-            camGo.transform.position = new Vector3(0f, 2f, -4f);
-            var cam = camGo.AddComponent<Camera>();
-            var tps = camGo.AddComponent<AdvancedTPSCamera>();
-            tps.mainCamera = cam;
-            tps.target = player.transform;
+            camGo.AddComponent<Camera>();
+            camGo.AddComponent<AdvancedTPSCamera>();
             gm.MainCamera_TPS = camGo;
 
             // Interactables.
-            GameObject chest = Block("Chest", new Vector3(0f, 0.5f, 2.2f), Vector3.one, InteractLayer, "Interactable");
+            GameObject chest = Block("Chest", new Vector3(0f, 0.6f, 2.2f), new Vector3(1f, 1.2f, 1f), InteractLayer, "Interactable");
             chest.AddComponent<ChestStorage>().audioSource = chest.AddComponent<AudioSource>();
             GameObject merchant = Block("Merchant", new Vector3(-1.6f, 1f, 1.6f), new Vector3(0.8f, 2f, 0.8f), InteractLayer, "Interactable");
             var npc = merchant.AddComponent<MerchantNPC>();
             npc.audioSource = merchant.AddComponent<AudioSource>();
-            npc.stockItems = new[] { ItemType.Apple, ItemType.Arrow, ItemType.Axe, ItemType.Pickaxe, ItemType.Sword,
+            npc.stockItems = new[] { ItemType.Wood, ItemType.Stone, ItemType.WoodWall, ItemType.Apple, ItemType.Arrow, ItemType.Axe, ItemType.Pickaxe, ItemType.Sword,
                 ItemType.Shield, ItemType.Helmet, ItemType.ChestArmor, ItemType.Bow };
             GameObject doorGo = Block("Door", new Vector3(1.6f, 1.1f, 1.6f), new Vector3(1.2f, 2.2f, 0.2f), InteractLayer, "Interactable");
             var door = doorGo.AddComponent<DoorScript>();
@@ -197,23 +203,28 @@ namespace Example
             doorGo.AddComponent<BoxCollider>().isTrigger = true;
             door.obstacle = doorGo.AddComponent<NavMeshObstacle>();
             door.audioSource = doorGo.AddComponent<AudioSource>();
+            // The handle's place shows the door's swing on the screen print.
+            Block("DoorHandle", new Vector3(2.1f, 1.1f, 1.5f), new Vector3(0.1f, 0.1f, 0.1f), 0, "Untagged", doorGo.transform)
+                .GetComponent<Collider>().enabled = false;
 
             // Hittables.
-            Node("Tree", new Vector3(3.5f, 1.5f, -2f), new Vector3(0.6f, 3f, 0.6f), ResourceNodeType.Tree, ItemType.Axe, ItemType.Wood, items);
-            Node("Rock", new Vector3(-3.5f, 0.5f, -2f), new Vector3(1.2f, 1f, 1.2f), ResourceNodeType.Rock, ItemType.Pickaxe, ItemType.Stone, items);
-            Block("WildNPC", new Vector3(3.5f, 0.9f, -6f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<WildNPC>();
-            Block("Soldier", new Vector3(-3.5f, 0.9f, -6f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<SoldierController>().isEnemy = true;
+            Node("Tree", new Vector3(1.7f, 1.5f, 0f), new Vector3(0.8f, 3f, 0.8f), ResourceNodeType.Tree, ItemType.Axe, ItemType.Wood, items);
+            Node("Rock", new Vector3(-1.7f, 0.8f, 0f), new Vector3(0.8f, 1.6f, 0.8f), ResourceNodeType.Rock, ItemType.Pickaxe, ItemType.Stone, items);
+            Block("WildNPC", new Vector3(1.1f, 0.9f, -1.1f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<WildNPC>().maxHealth = 20f;
+            var soldier = Block("Soldier", new Vector3(-1.1f, 0.9f, -1.1f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<SoldierController>();
+            soldier.isEnemy = true;
+            soldier.maxHealth = 30;
 
             // Pickups lying about.
-            Drop(items[ItemType.CoinBag], new Vector3(6f, 0.2f, 3f), 50);
-            Drop(items[ItemType.Apple], new Vector3(7f, 0.2f, 3f), 1);
-            Drop(items[ItemType.Axe], new Vector3(8f, 0.2f, 3f), 1);
+            Drop(items[ItemType.CoinBag], new Vector3(0.4f, 0.2f, -2.8f), 50);
+            Drop(items[ItemType.Apple], new Vector3(-0.4f, 0.2f, -2.9f), 1);
+            Drop(items[ItemType.Axe], new Vector3(0f, 0.2f, -3.2f), 1);
 
-            GameObject water = Block("SwimWater", new Vector3(-8f, 0.5f, -8f), new Vector3(6f, 1f, 6f), 4, "WaterForSwimming");
+            GameObject water = Block("SwimWater", new Vector3(0f, 0.5f, -11f), new Vector3(4f, 1f, 4f), 4, "WaterForSwimming");
             water.GetComponent<Collider>().isTrigger = true;
 
             var gain = Obj("GainSpot").AddComponent<GainScript>();
-            gain.transform.position = new Vector3(0f, 0f, -8f);
+            gain.transform.position = new Vector3(-3f, 0f, 4f);
             gain.prefabs = new List<GameObject> { items[ItemType.Apple].worldPrefab, items[ItemType.Wood].worldPrefab };
 
             // Day and night.
@@ -227,6 +238,8 @@ namespace Example
             dn.lights[0].enabled = false;
             dn.fog = Obj("Fog").AddComponent<ParticleSystem>();
             dn.posibilityForAtNight = 50;
+            // A day lasts two minutes, so sunset (21:00) comes one minute into a new game.
+            dn.speed = 720;
             dn.skyboxMaterial = Mat("Skybox");
             RenderSettings.skybox = dn.skyboxMaterial;
             dn.timetext = ui.TimeText;
@@ -257,7 +270,7 @@ namespace Example
             GameObject go = Block(d.itemType.ToString(), Vector3.zero, Vector3.one * 0.4f, ItemLayer, "Untagged", prefabs);
             var trigger = go.AddComponent<SphereCollider>();
             trigger.isTrigger = true;
-            trigger.radius = 4f;
+            trigger.radius = 6.25f;
             var drop = go.AddComponent<DroppedItem>();
             drop.itemType = d.itemType;
             drop.pickupTrigger = trigger;
@@ -285,6 +298,7 @@ namespace Example
             n.requiredTool = tool;
             n.dropItemType = drop;
             n.droppedItemPrefab = items[drop].worldPrefab;
+            n.minDropAmount = 2;
             n.audioSource = go.AddComponent<AudioSource>();
             // nodeId is private and serialized: the editor would have set it; the save keys on it.
             typeof(ResourceNode).GetField("nodeId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(n, name);

@@ -58,6 +58,7 @@ namespace UnityEngine
         public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string t) => go.CompareTag(t);
         public T GetComponent<T>() => go.GetComponent<T>();
+        public T[] GetComponents<T>() => go.GetComponents<T>();
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);

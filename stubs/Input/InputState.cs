@@ -8,7 +8,7 @@ namespace UnityEngine
     internal static class InputState
     {
         internal static readonly HashSet<KeyCode> Held = new HashSet<KeyCode>();
-        internal static HashSet<KeyCode> Now = new HashSet<KeyCode>(), Before = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> Now = new HashSet<KeyCode>(), Before = new HashSet<KeyCode>();
         internal static Vector2 Delta, ScrollDelta;
 
         internal static void BeginFrame()
@@ -19,7 +19,8 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            (Before, Now) = (Now, Before);
+            Before.Clear();
+            Before.UnionWith(Now);
             Delta = ScrollDelta = Vector2.zero;
             GUI.EndFrame();
         }

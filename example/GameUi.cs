@@ -1,0 +1,181 @@
+using BuildingCraftingAndSurvivalSystem;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// What the world part of the game scene wires to the UI.
+    /// </summary>
+    internal sealed class GameUi
+    {
+        public Text TimeText, DayText, DeleteHintText;
+        public Button DeleteHintButtonMobile, SleepButton;
+        public GameObject BuildRotateButtonMobile;
+    }
+
+    public static partial class Scenes
+    {
+        /// <summary>
+        /// The game scene's canvas with UIManager and every panel, text, bar, button and slot
+        /// template its fields name. Buttons whose target BuildGame creates later look it up
+        /// at click time.
+        /// </summary>
+        internal static GameUi BuildGameUi()
+        {
+            GameObject canvas = Canvas();
+            Transform c = canvas.transform;
+            // On the canvas itself: the pickup cursor looks for the canvas under UIManager.
+            var m = canvas.AddComponent<UIManager>();
+            var ui = new GameUi();
+
+            // Templates stay active under an inactive root: they never run, their clones are active
+            // and they are out of reach of the containers' clearing.
+            Transform pre = Ui("Prefabs", c, false).transform;
+            m.InventorySlotPrefab = m.HotbarSlotPrefab = InventorySlot(pre);
+            m.CraftingSlotPrefab = CraftingSlot(pre);
+            m.ChestStorageSlotPrefab = ChestSlot(pre);
+            m.MerchantSlotPrefab = MerchantSlot(pre);
+
+            Transform hud = Ui("HUD", c).transform;
+            m.HealthBarFill = Fill("HealthBarFill", hud);
+            m.HungerBarFill = Fill("HungerBarFill", hud);
+            m.ThirstBarFill = Fill("ThirstBarFill", hud);
+            m.DamageOverlay = Ui("DamageOverlay", hud).AddComponent<Image>();
+            m.DamageOverlay.color = Color.clear;
+            m.Crosshair = Ui("Crosshair", hud).AddComponent<Image>();
+            m.CoinText = Label("CoinText", hud);
+            ui.TimeText = Label("TimeText", hud);
+            ui.DayText = Label("DayText", hud);
+            ui.SleepButton = Btn("SleepButton", hud);
+            m.HotbarContainer = Ui("Hotbar", hud).transform;
+
+            m.WarningPanel = Ui("WarningPanel", c, false);
+            m.WarningText = Label("WarningText", m.WarningPanel.transform);
+            m.PickupPanel = Ui("PickupPanel", c, false);
+            m.PickupText = Label("PickupText", m.PickupPanel.transform);
+            m.SaveNotificationPanel = Ui("SaveNotificationPanel", c, false);
+            m.SaveNotificationText = Label("SaveNotificationText", m.SaveNotificationPanel.transform);
+            m.EnemyHealthPanel = Ui("EnemyHealthPanel", c, false);
+            m.EnemyHealthFill = Fill("EnemyHealthFill", m.EnemyHealthPanel.transform);
+            m.EnemyNameText = Label("EnemyNameText", m.EnemyHealthPanel.transform);
+            m.InteractPromptPanel = Ui("InteractPromptPanel", c, false);
+            m.InteractPromptPanelText = Label("InteractPromptText", m.InteractPromptPanel.transform);
+
+            m.InventoryPanel = Ui("InventoryPanel", c, false);
+            m.InventorySlotContainer = Ui("InventorySlots", m.InventoryPanel.transform).transform;
+            m.CraftingPanel = Ui("CraftingPanel", c, false);
+            m.CraftingSlotContainer = Ui("CraftingSlots", m.CraftingPanel.transform).transform;
+            // UIManager wires the tab buttons itself in Start.
+            m.TabButtonPanel = Ui("TabButtonPanel", c, false);
+            m.Tab_Inventory = Btn("Tab_Inventory", m.TabButtonPanel.transform);
+            m.Tab_Crafting = Btn("Tab_Crafting", m.TabButtonPanel.transform);
+
+            m.ChestPanel = Ui("ChestPanel", c, false);
+            m.ChestStorageContainer = Ui("ChestSlots", m.ChestPanel.transform).transform;
+            m.ChestPlayerInventoryContainer = Ui("ChestInventorySlots", m.ChestPanel.transform).transform;
+
+            m.MerchantPanel = Ui("MerchantPanel", c, false);
+            m.MerchantBuyTabButton = Btn("BuyTabButton", m.MerchantPanel.transform, m.Click_MerchantBuyTab);
+            m.MerchantSellTabButton = Btn("SellTabButton", m.MerchantPanel.transform, m.Click_MerchantSellTab);
+            m.MerchantItemContainer = Ui("MerchantSlots", m.MerchantPanel.transform).transform;
+
+            m.BuildingModeHUD = Ui("BuildingModeHUD", c, false);
+            m.BuildingModeHUDText = Label("BuildingModeHUDText", m.BuildingModeHUD.transform);
+            ui.DeleteHintText = Label("DeleteHintText", m.BuildingModeHUD.transform);
+            ui.DeleteHintText.gameObject.SetActive(false);
+
+            // The settings panel and the pause panel take turns through OnOptions.
+            m.PausePanel = Ui("PausePanel", c, false);
+            Transform p = m.PausePanel.transform;
+            Btn("ResumeButton", p, m.OnClick_Continue);
+            Btn("OptionsButton", p, m.OnOptions);
+            Btn("SaveButton", p, m.OnClick_ManualSave);
+            Btn("RestartButton", p, m.OnClick_Restart);
+            Btn("QuitButton", p, m.OnClick_Quit);
+            m.SettingsPanel = Ui("SettingsPanel", c, false);
+            Label("SettingsText", m.SettingsPanel.transform, "Settings");
+            Btn("SettingsBackButton", m.SettingsPanel.transform, m.OnOptions);
+
+            m.GameOverPanel = Ui("GameOverPanel", c, false);
+            Transform g = m.GameOverPanel.transform;
+            Label("GameOverText", g, "Game Over");
+            Btn("GameOverContinueButton", g, m.OnClick_Continue);
+            Btn("GameOverRestartButton", g, m.OnClick_Restart);
+            Btn("GameOverQuitButton", g, m.OnClick_Quit);
+
+            // UIManager.Start shows it on Mobile only; active now so the stick's Awake sets its Instance.
+            m.mobileHUD = Ui("MobileHUD", c);
+            Transform mh = m.mobileHUD.transform;
+            Ui("Joystick", mh).AddComponent<SimpleJoystick>();
+            Btn("JumpButton", mh, () => PlayerController.Instance.PerformJump());
+            Btn("HitButton", mh, () => PlayerController.Instance.HandleHitInput());
+            Btn("BlockOnButton", mh, () => PlayerController.Instance.HandleBlockInput(true));
+            Btn("BlockOffButton", mh, () => PlayerController.Instance.HandleBlockInput(false));
+            Btn("BuildButton", mh, () => BuildingSystem.Instance.ToggleBuildMode());
+            m.buttonMobileInteract = Btn("InteractButton", mh, m.Click_InteractButton).gameObject;
+            m.buttonMobileInteract.SetActive(false);
+            // Hold the bow with one button, shoot with the other.
+            m.buttonMobileRangedAttack = Ui("RangedButtons", mh, false);
+            Btn("RangedChargeButton", m.buttonMobileRangedAttack.transform, m.Click_RangedWeaponBeginCharge);
+            Btn("RangedReleaseButton", m.buttonMobileRangedAttack.transform, m.Click_RangedWeaponRelease);
+            m.BuildingModeHUDMobile = Ui("BuildingModeHUDMobile", mh, false);
+            Transform b = m.BuildingModeHUDMobile.transform;
+            Btn("ExitBuildButton", b, m.Click_ExitBuildMode);
+            Btn("PlaceButton", b, m.Click_PlaceObject);
+            ui.BuildRotateButtonMobile = Btn("RotateButton", b, m.Click_RotateBuildObject).gameObject;
+            ui.DeleteHintButtonMobile = Btn("DeleteButton", b, m.Click_DeleteHoveredObject);
+            ui.DeleteHintButtonMobile.gameObject.SetActive(false);
+            return ui;
+        }
+
+        static Image Icon(Transform slot) => Ui("Icon", slot).AddComponent<Image>();
+
+        static GameObject InventorySlot(Transform parent)
+        {
+            GameObject go = Ui("Slot", parent);
+            var s = go.AddComponent<UIInventorySlot>();
+            s.IconImage = Icon(go.transform);
+            s.TitleText = Label("Title", go.transform);
+            s.AmountText = Label("Amount", go.transform);
+            s.HotbarNumberText = Label("Key", go.transform);
+            s.EquippedIndicator = Label("Equipped", go.transform, "equipped").gameObject;
+            // The bar sits in its own frame: the slot hides the bar's parent when there is no durability.
+            s.DurabilityBar = Fill("DurabilityFill", Ui("Durability", go.transform).transform);
+            return go;
+        }
+
+        static GameObject CraftingSlot(Transform parent)
+        {
+            GameObject go = Ui("Recipe", parent);
+            var s = go.AddComponent<UICraftingSlot>();
+            s.IconImage = Icon(go.transform);
+            s.NameText = Label("Name", go.transform);
+            s.IngredientsText = Label("Ingredients", go.transform);
+            s.CraftButton = Btn("CraftButton", go.transform);
+            return go;
+        }
+
+        static GameObject ChestSlot(Transform parent)
+        {
+            GameObject go = Ui("ChestSlot", parent);
+            var s = go.AddComponent<UIChestSlot>();
+            s.IconImage = Icon(go.transform);
+            s.AmountText = Label("Amount", go.transform);
+            return go;
+        }
+
+        static GameObject MerchantSlot(Transform parent)
+        {
+            GameObject go = Ui("Offer", parent);
+            var s = go.AddComponent<UIMerchantSlot>();
+            s.IconImage = Icon(go.transform);
+            s.NameText = Label("Name", go.transform);
+            s.AmountText = Label("Amount", go.transform);
+            s.PriceText = Label("Price", go.transform);
+            s.TradeButton = Btn("TradeButton", go.transform);
+            s.TradeButtonText = Label("TradeText", s.TradeButton.transform);
+            return go;
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game keep static state (singletons, the frame loop), so tests run
+// one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// Boots a scene of the start with its own save folder, and drives it with the start's
+    /// commands, as a person would.
+    /// </summary>
+    public abstract class Play : IDisposable
+    {
+        protected readonly string SaveFolder = Path.Combine(Path.GetTempPath(), "bcss-test-" + Guid.NewGuid().ToString("N"));
+
+        protected Play()
+        {
+            Directory.CreateDirectory(SaveFolder);
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", SaveFolder);
+        }
+
+        protected static void Boot(string scene, bool mobile = false) => Game.Boot(scene, mobile);
+
+        /// <summary>
+        /// Runs each command line in turn and returns the last screen print.
+        /// </summary>
+        protected static string Do(params string[] lines)
+        {
+            string output = "";
+            foreach (string line in lines) output = Game.Do(line);
+            return output;
+        }
+
+        protected static string Screen() => Game.Screen();
+
+        public void Dispose()
+        {
+            Host.Reset();
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
+            try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
+        }
+    }
+}
