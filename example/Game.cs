@@ -246,17 +246,32 @@ namespace Example
             var panels = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<RectTransform>() != null &&
                                                  (g.name.EndsWith("Panel") || g.name.EndsWith("HUD"))).Select(g => g.name);
             sb.AppendLine("panels: " + string.Join(", ", panels));
-            foreach (Text t in Live<Text>())
-                if (!string.IsNullOrEmpty(t.text) && t.enabled)
-                    sb.AppendLine($"  {t.gameObject.name}: {t.text.Replace("\n", " | ")}");
-            foreach (Image img in Live<Image>())
-                if (img.enabled && img.gameObject.name.EndsWith("Fill"))
-                    sb.AppendLine($"  {img.gameObject.name}: {img.fillAmount.ToString("0.00", Inv)}");
+            // Texts, bar fills and icons in hierarchy order, so a slot's icon stands by its amount.
+            foreach (GameObject g in Host.Objects.Where(g => g.activeInHierarchy))
+            {
+                Text t = g.GetComponent<Text>();
+                Image img = g.GetComponent<Image>();
+                if (t != null && t.enabled && !string.IsNullOrEmpty(t.text))
+                    sb.AppendLine($"  {g.name}: {t.text.Replace("\n", " | ")}");
+                else if (img != null && img.enabled && g.name.EndsWith("Fill"))
+                    sb.AppendLine($"  {g.name}: {img.fillAmount.ToString("0.00", Inv)}");
+                else if (img != null && img.enabled && img.sprite != null)
+                    sb.AppendLine($"  {g.name}: [{img.sprite.name}]");
+            }
             foreach (Button b in Live<Button>())
                 sb.Append($"[{b.gameObject.name}{(b.interactable ? "" : " (off)")}] ");
             sb.AppendLine();
             if (GUI.Drawn.Count > 0)
                 sb.AppendLine("gui: " + string.Join(" / ", GUI.Drawn));
+            sb.Append($"sky: ambient {C(RenderSettings.ambientLight)} exposure {RenderSettings.skybox.GetFloat("_Exposure").ToString("0.00", Inv)}; lights:");
+            foreach (Light l in Live<Light>())
+                if (l.enabled) sb.Append($" {l.gameObject.name} {l.intensity.ToString("0.00", Inv)}");
+            foreach (ParticleSystem p in Live<ParticleSystem>())
+                if (p.isPlaying) sb.Append($"; {p.gameObject.name} playing");
+            sb.AppendLine();
+            foreach (Animator an in Live<Animator>())
+                if (an.runtimeAnimatorController != null)
+                    sb.AppendLine($"animator {an.gameObject.name}: {an.runtimeAnimatorController.name} Speed {an.GetFloat("Speed").ToString("0.00", Inv)} Grounded {an.GetBool("Grounded")}");
             Camera cam = Camera.main;
             if (cam != null)
             {
@@ -269,10 +284,20 @@ namespace Example
                     .Where(x => x.d < 60f && Vector3.Dot(x.g.transform.position - p, f) > 0f)
                     .OrderBy(x => x.d).Take(30);
                 foreach (var (g, d) in seen)
-                    sb.AppendLine($"  {g.name} at {V(g.transform.position)}");
+                {
+                    sb.Append($"  {g.name} at {V(g.transform.position)}");
+                    if (g.transform.lossyScale != Vector3.one) sb.Append($" size {V(g.transform.lossyScale)}");
+                    Renderer r = g.GetComponent<Renderer>();
+                    if (r != null && !r.enabled) sb.Append(" hidden");
+                    else if (r != null && r.sharedMaterial != null && !string.IsNullOrEmpty(r.sharedMaterial.name)) sb.Append($" {r.sharedMaterial.name}");
+                    if (r != null && r.sharedMaterial != null && r.sharedMaterial.color != Color.white) sb.Append($" {C(r.sharedMaterial.color)}");
+                    sb.AppendLine();
+                }
             }
             return sb.ToString();
         }
+
+        static string C(Color c) => string.Format(Inv, "rgb({0:0.00}, {1:0.00}, {2:0.00})", c.r, c.g, c.b);
 
         static string V(Vector3 v) => string.Format(Inv, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
     }

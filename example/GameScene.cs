@@ -50,6 +50,8 @@ namespace Example
                 d.itemType = t;
                 d.itemName = t.ToString();
                 d.name = t.ToString();
+                // Blank placeholder art, named so the screen print can tell the icons apart.
+                d.icon = new Sprite { name = t.ToString() };
                 d.buyPrice = 10;
                 d.sellPrice = 5;
                 items[t] = d;

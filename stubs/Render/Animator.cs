@@ -34,6 +34,7 @@ namespace UnityEngine
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<HumanBodyBones, Transform> bones = new Dictionary<HumanBodyBones, Transform>();
+        readonly Dictionary<Transform, Quaternion> restPose = new Dictionary<Transform, Quaternion>();
         RuntimeAnimatorController controller;
         RuntimeAnimatorController.Clip clip;
         float clipTime;
@@ -99,27 +100,33 @@ namespace UnityEngine
         public void SetBone(HumanBodyBones bone, Transform t)
         {
             if (t == null) bones.Remove(bone);
-            else bones[bone] = t;
+            else { bones[bone] = t; restPose[t] = t.localRotation; }
         }
 
-        /// Advances running clips by deltaTime * speed and sends their events that came due, in order, to the
+        /// Advances running clips by deltaTime * speed (a paused or frozen one waits) and sends their events that came due, in order, to the
         /// Animator's GameObject; a clip ends at its length.
         internal static void StepAll(float deltaTime)
         {
             live.RemoveAll(a => a == null);
             foreach (Animator a in live.ToArray())
-                if (a != null && a.clip != null && a.enabled && a.gameObject.activeInHierarchy) a.Step(deltaTime * a.speed);
+            {
+                // Like Unity's, an active Animator writes its pose every frame, before LateUpdate's
+                // additions; the stand-in's pose is the rig's rest pose.
+                if (a != null && a.enabled && a.gameObject.activeInHierarchy)
+                    foreach (var bone in a.restPose) if (bone.Key != null) bone.Key.localRotation = bone.Value;
+                if (a != null && a.clip != null && a.enabled && a.gameObject.activeInHierarchy && deltaTime * a.speed > 0f) a.Step(deltaTime * a.speed);
+            }
         }
 
         void Step(float dt)
         {
             RuntimeAnimatorController.Clip c = clip;
             float from = clipTime, to = from + dt;
-            bool end = to >= c.length;
             clipTime = to;
-            if (end) clip = null;
+            if (to >= c.length) clip = null;
+            // An event fires in the step whose span (from, to] holds its time; the first step includes 0.
             foreach (var e in c.events)
-                if (e.time >= from && (e.time < to || end && e.time <= c.length)) Host.Send(gameObject, e.method, null);
+                if ((e.time > from || from == 0f && e.time >= 0f) && e.time <= to) Host.Send(gameObject, e.method, null);
         }
     }
 }

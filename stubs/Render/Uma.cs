@@ -1,4 +1,4 @@
-// Stand-in for UMA (not UMA's code): the avatar component the scripts look for; namespace UMA exists through it.
+// Stand-in for the Unity engine (not Unity's code): UMA's DynamicCharacterAvatar, a stand-in for UMA (not UMA's code); namespace UMA exists through it.
 namespace UMA.CharacterSystem
 {
     public class DynamicCharacterAvatar : UnityEngine.MonoBehaviour { }

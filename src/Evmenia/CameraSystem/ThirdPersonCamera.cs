@@ -18,7 +18,7 @@ namespace Evmenia.CameraSystem
         [SerializeField] private float distance = 4.5f;
         [SerializeField] private float lookHeight = 1.5f;
         [SerializeField] private float mouseSensitivity = 3f;
-        [SerializeField] private float minPitch = -25f;
+        [SerializeField] private float minPitch = -10f;
         [SerializeField] private float maxPitch = 65f;
         [Header("Creator")]
         // Per CreatorFocus: the framed point's height as a share of the body height, and the

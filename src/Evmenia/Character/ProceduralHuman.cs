@@ -62,8 +62,7 @@ namespace Evmenia.Character
         private static readonly Vector3[] BeardShapes = { new Vector3(.9f, .8f, .8f), new Vector3(1f, 1.8f, 1.1f), new Vector3(1.1f, 3.4f, 1.3f) };
 
         private Transform body;
-        private Transform[] parts;
-        private Material[] materials;
+        private Renderer[] parts;
 
         private void Awake() { Rebuild(); }
 
@@ -94,14 +93,15 @@ namespace Evmenia.Character
 
             Color skin = Pick(SkinColors, skinTone);
             Color hair = Pick(HairColors, hairColor);
-            foreach (int i in new[] { Head, Arms, Ears, Nose }) materials[i].color = skin;
-            materials[Lips].color = new Color(skin.r * .85f, skin.g * .55f, skin.b * .55f);
-            materials[Cheeks].color = new Color(skin.r, skin.g * .9f, skin.b * .88f);
-            materials[Eyes].color = Pick(EyeColors, eyeColor);
-            materials[Hair].color = hair;
-            materials[Beard].color = hair;
-            materials[Torso].color = new Color(.47f, .34f, .2f);
-            materials[Legs].color = new Color(.22f, .2f, .18f);
+            // Colours go through renderer.material, the renderer's own instance of its material.
+            foreach (int i in new[] { Head, Arms, Ears, Nose }) parts[i].material.color = skin;
+            parts[Lips].material.color = new Color(skin.r * .85f, skin.g * .55f, skin.b * .55f);
+            parts[Cheeks].material.color = new Color(skin.r, skin.g * .9f, skin.b * .88f);
+            parts[Eyes].material.color = Pick(EyeColors, eyeColor);
+            parts[Hair].material.color = hair;
+            parts[Beard].material.color = hair;
+            parts[Torso].material.color = new Color(.47f, .34f, .2f);
+            parts[Legs].material.color = new Color(.22f, .2f, .18f);
         }
 
         private void Build()
@@ -110,22 +110,21 @@ namespace Evmenia.Character
             root.transform.SetParent(transform, false);
             root.AddComponent<DynamicCharacterAvatar>();
             body = root.transform;
-            parts = new Transform[PartNames.Length];
-            materials = new Material[PartNames.Length];
+            parts = new Renderer[PartNames.Length];
             for (int i = 0; i < PartNames.Length; i++)
             {
                 GameObject part = new GameObject(PartNames[i]);
                 part.transform.SetParent(body, false);
-                SkinnedMeshRenderer renderer = part.AddComponent<SkinnedMeshRenderer>();
-                renderer.material = materials[i] = new Material(Shader.Find("Standard"));
-                parts[i] = part.transform;
+                parts[i] = part.AddComponent<SkinnedMeshRenderer>();
+                parts[i].material = new Material(Shader.Find("Standard"));
             }
         }
 
         private void Shape(int i, Vector3 factor)
         {
-            parts[i].localPosition = Centres[i];
-            parts[i].localScale = new Vector3(Sizes[i].x * factor.x, Sizes[i].y * factor.y, Sizes[i].z * factor.z);
+            Transform part = parts[i].transform;
+            part.localPosition = Centres[i];
+            part.localScale = new Vector3(Sizes[i].x * factor.x, Sizes[i].y * factor.y, Sizes[i].z * factor.z);
         }
 
         /// <summary>
@@ -134,11 +133,12 @@ namespace Evmenia.Character
         /// </summary>
         private void Hang(int i, int style, Vector3[] shapes, float lean)
         {
-            parts[i].gameObject.SetActive(style > 0);
+            Transform part = parts[i].transform;
+            part.gameObject.SetActive(style > 0);
             if (style <= 0) return;
             Vector3 shape = shapes[System.Math.Min(style, shapes.Length) - 1];
             Shape(i, shape);
-            parts[i].localPosition += new Vector3(0f, -parts[i].localScale.y * .5f, lean * (shape.y - 1f));
+            part.localPosition += new Vector3(0f, -part.localScale.y * .5f, lean * (shape.y - 1f));
         }
 
         private static Color Pick(Color[] palette, int index)
