@@ -32,7 +32,8 @@ namespace Example
             // Templates stay active under an inactive root: they never run, their clones are active
             // and they are out of reach of the containers' clearing.
             Transform pre = Ui("Prefabs", c, false).transform;
-            m.InventorySlotPrefab = m.HotbarSlotPrefab = InventorySlot(pre);
+            m.InventorySlotPrefab = InventorySlot(pre, false);
+            m.HotbarSlotPrefab = InventorySlot(pre, true);
             m.CraftingSlotPrefab = CraftingSlot(pre);
             m.ChestStorageSlotPrefab = ChestSlot(pre);
             m.MerchantSlotPrefab = MerchantSlot(pre);
@@ -48,6 +49,8 @@ namespace Example
             ui.TimeText = Label("TimeText", hud);
             ui.DayText = Label("DayText", hud);
             ui.SleepButton = Btn("SleepButton", hud);
+            // Headings sit beside the slot containers, never in them: the print lists in hierarchy order.
+            Label("HotbarTitle", hud, "Hotbar");
             m.HotbarContainer = Ui("Hotbar", hud).transform;
 
             m.WarningPanel = Ui("WarningPanel", c, false);
@@ -63,8 +66,10 @@ namespace Example
             m.InteractPromptPanelText = Label("InteractPromptText", m.InteractPromptPanel.transform);
 
             m.InventoryPanel = Ui("InventoryPanel", c, false);
+            Label("InventoryTitle", m.InventoryPanel.transform, "Inventory");
             m.InventorySlotContainer = Ui("InventorySlots", m.InventoryPanel.transform).transform;
             m.CraftingPanel = Ui("CraftingPanel", c, false);
+            Label("CraftingTitle", m.CraftingPanel.transform, "Crafting");
             m.CraftingSlotContainer = Ui("CraftingSlots", m.CraftingPanel.transform).transform;
             // UIManager wires the tab buttons itself in Start.
             m.TabButtonPanel = Ui("TabButtonPanel", c, false);
@@ -72,12 +77,15 @@ namespace Example
             m.Tab_Crafting = Btn("Tab_Crafting", m.TabButtonPanel.transform);
 
             m.ChestPanel = Ui("ChestPanel", c, false);
+            Label("ChestTitle", m.ChestPanel.transform, "Chest");
             m.ChestStorageContainer = Ui("ChestSlots", m.ChestPanel.transform).transform;
+            Label("ChestInventoryTitle", m.ChestPanel.transform, "Inventory");
             m.ChestPlayerInventoryContainer = Ui("ChestInventorySlots", m.ChestPanel.transform).transform;
 
             m.MerchantPanel = Ui("MerchantPanel", c, false);
             m.MerchantBuyTabButton = Btn("BuyTabButton", m.MerchantPanel.transform, m.Click_MerchantBuyTab);
             m.MerchantSellTabButton = Btn("SellTabButton", m.MerchantPanel.transform, m.Click_MerchantSellTab);
+            Label("MerchantTitle", m.MerchantPanel.transform, "Merchant");
             m.MerchantItemContainer = Ui("MerchantSlots", m.MerchantPanel.transform).transform;
 
             m.BuildingModeHUD = Ui("BuildingModeHUD", c, false);
@@ -104,8 +112,8 @@ namespace Example
             Btn("GameOverRestartButton", g, m.OnClick_Restart);
             Btn("GameOverQuitButton", g, m.OnClick_Quit);
 
-            // UIManager.Start shows it on Mobile only; active now so the stick's Awake sets its Instance.
-            m.mobileHUD = Ui("MobileHUD", c);
+            // UIManager.Start shows it on Mobile only; built so, as a reloaded scene is printed before Start.
+            m.mobileHUD = Ui("MobileHUD", c, Mobile);
             Transform mh = m.mobileHUD.transform;
             Ui("Joystick", mh).AddComponent<SimpleJoystick>();
             Btn("JumpButton", mh, () => PlayerController.Instance.PerformJump());
@@ -131,14 +139,15 @@ namespace Example
 
         static Image Icon(Transform slot) => Ui("Icon", slot).AddComponent<Image>();
 
-        static GameObject InventorySlot(Transform parent)
+        // Only hotbar slots show their key: the inventory panel would repeat them.
+        static GameObject InventorySlot(Transform parent, bool key)
         {
-            GameObject go = Ui("Slot", parent);
+            GameObject go = Ui(key ? "HotbarSlot" : "Slot", parent);
             var s = go.AddComponent<UIInventorySlot>();
             s.IconImage = Icon(go.transform);
             s.TitleText = Label("Title", go.transform);
             s.AmountText = Label("Amount", go.transform);
-            s.HotbarNumberText = Label("Key", go.transform);
+            if (key) s.HotbarNumberText = Label("Key", go.transform);
             s.EquippedIndicator = Label("Equipped", go.transform, "equipped").gameObject;
             // The bar sits in its own frame: the slot hides the bar's parent when there is no durability.
             s.DurabilityBar = Fill("DurabilityFill", Ui("Durability", go.transform).transform);

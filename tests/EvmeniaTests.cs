@@ -19,6 +19,10 @@ namespace Tests
         static void Set(object o, string f, object v) =>
             o.GetType().GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, v);
 
+        static float Turn(Quaternion a, Quaternion b) => 2f * Mathf.Rad2Deg * System.MathF.Acos(Mathf.Min(1f, Mathf.Abs(Quaternion.Dot(a, b))));
+
+        static void Near(float e, float a) => Assert.InRange(a, e - .005f, e + .005f);
+
         static void Enter(params string[] before)
         {
             Boot("Evmenia");
@@ -111,6 +115,147 @@ namespace Tests
             Do("press B", "press B");
             Assert.Empty(Inv.loot);
             Assert.Contains("V inventari nemas jedlo", Do("press B", "screen"));
+        }
+
+        // Job 27: at the spring E drinks, F fills until full, G blocks and the level drains until refused, G again refills.
+        [Fact]
+        public void Water()
+        {
+            Enter();
+            Walk("A", 3);
+            Assert.Contains("E - napit sa   |   F - nabrat vodu", Screen());
+            Assert.Contains("Smad bol doplneny", Do("press E", "screen"));
+            Assert.Contains("Nabral si jednu davku vody", Do("press F", "press F", "press F", "screen"));
+            Assert.Equal(4, Inv.Water);
+            Assert.Contains("Nadoba na vodu je plna", Do("press F", "screen"));
+            GameObject fall = GameObject.Find("FallingWater");
+            Assert.Contains("Pramen je zataraseny", Do("press G", "screen"));
+            Assert.False(fall.activeSelf);
+            float y = B("WaterSurface").center.y;
+            Do("run 20");
+            Assert.True(B("WaterSurface").center.y < y - .2f);
+            Assert.Contains("Nadrz je prazdna", Do("run 15", "press E", "screen"));
+            Do("press F");
+            Assert.Equal(4, Inv.Water);
+            Assert.Contains("Pramen je znovu uvolneny", Do("press G", "screen"));
+            Assert.Contains("E - napit sa", Do("run 5", "screen"));
+            Assert.True(fall.activeSelf);
+        }
+
+        // Jobs 28, 29: the damage zone drains the shown HP; rest at the bed is refused after damage, later heals fully.
+        [Fact]
+        public void ZoneAndRest()
+        {
+            Enter();
+            Walk("S", 3);
+            float hp = Hp.Current;
+            Assert.InRange(hp, 60f, 99f);
+            Do("run 1");
+            Assert.InRange(hp - Hp.Current, 19f, 21f);
+            Assert.Contains($"HP  {Mathf.CeilToInt(Hp.Current)} / 100", Screen());
+            Walk("W", 2.4f);
+            Walk("D", 3);
+            Assert.Contains("Neda sa oddychovat v nebezpecenstve", Do("hold E", "screen"));
+            Do("release E", "run 8");
+            Assert.Contains("Oddych... 4", Do("press E", "screen"));
+            Assert.Contains("HP  100 / 100", Do("run 4.3", "screen"));
+            Assert.Contains("Sily su obnovene", Screen());
+        }
+
+        // Job 30: eating moves the right forearm for the eat's time.
+        [Fact]
+        public void ArmPose()
+        {
+            Enter();
+            Transform arm = GameObject.Find("RigRightLowerArm").transform;
+            Quaternion rest = arm.localRotation;
+            Do("press B", "run 0.4");
+            Assert.True(Turn(rest, arm.localRotation) > 30f);
+            Do("run 1");
+            Assert.True(Turn(rest, arm.localRotation) < 1f);
+        }
+
+        // Rules of the needs: drain rate, 1.7x when sprinting, drink/eat caps, damage timers when empty.
+        [Fact]
+        public void NeedsRules()
+        {
+            Enter();
+            PlayerNeeds n = Needs;
+            float t = n.Thirst, h = n.Hunger, t0 = Time.time;
+            Do("run 10");
+            float dt = Time.time - t0;
+            Near(t - .12f * dt, n.Thirst);
+            Near(h - .075f * dt, n.Hunger);
+            Do("hold LeftShift", "hold W", "run 1");
+            t = n.Thirst; h = n.Hunger; t0 = Time.time;
+            Do("run 2");
+            dt = Time.time - t0;
+            Near(.12f * 1.7f * dt, t - n.Thirst);
+            Near(.075f * 1.7f * dt, h - n.Hunger);
+            Do("release W", "release LeftShift");
+            n.Drink(50f);
+            Assert.Equal(100f, n.Thirst);
+            Set(n, "hunger", 90f);
+            Do("press B");
+            Assert.Equal(100f, n.Hunger, 1);
+            Assert.Equal(2, Inv.loot[0].count);
+            Set(n, "thirst", 0f);
+            Set(n, "hunger", 0f);
+            Do("run 0.1");
+            Assert.Equal(96.5f, Hp.Current);
+            Assert.Contains("Hlad ubera zdravie", Screen());
+            Do("run 3.8");
+            Assert.Equal(96.5f, Hp.Current);
+            Do("run 0.2");
+            Assert.Equal(94.5f, Hp.Current);
+            Do("run 1");
+            Assert.Equal(93f, Hp.Current);
+        }
+
+        // Rules of the spring: use distance, fill until full, blocked drains until refused, unblocking refills.
+        [Fact]
+        public void SpringRules()
+        {
+            Enter();
+            var res = Object.FindFirstObjectByType<WaterReservoir>();
+            Put(new Vector3(-3.8f, 0f, 0f));
+            Do("press F", "run 0.1");
+            Assert.Equal(1, Inv.Water);
+            Put(new Vector3(-4.2f, 0f, 0f));
+            Do("press F", "press F", "press F", "press F", "run 0.1");
+            Assert.Equal(4, Inv.Water);
+            Set(Needs, "thirst", 50f);
+            Set(res, "waterAmount", .2f);
+            Do("press G", "run 2");
+            Assert.True(res.HasUsableWater);
+            Do("run 1");
+            Assert.False(res.HasUsableWater);
+            float t = Needs.Thirst;
+            Do("press E");
+            Assert.InRange(t - Needs.Thirst, 0f, .1f);
+            Do("run 5");
+            Assert.Equal(0f, res.WaterAmount);
+            Do("press G", "run 24.1");
+            Assert.Equal(1f, res.WaterAmount);
+            t = Needs.Thirst;
+            Do("press E");
+            Assert.InRange(Needs.Thirst - t, 34.9f, 35f);
+        }
+
+        // Rules of rest: refused within 8 s of damage; heals fully only after its 4 s.
+        [Fact]
+        public void RestRules()
+        {
+            Enter();
+            Walk("D", 3);
+            Hp.Damage(50f);
+            Assert.Contains("Neda sa", Do("run 7.8", "hold E", "screen"));
+            Do("release E", "run 0.2");
+            Do("press E", "run 3.7");
+            Assert.Equal(50f, Hp.Current);
+            Assert.Contains("Oddych... 1", Screen());
+            Do("run 0.4");
+            Assert.Equal(100f, Hp.Current);
         }
     }
 }

@@ -56,6 +56,8 @@ namespace UnityEngine
                 if (g.transform.parent == null) DestroyNow(g);
             Compact();
             activeScene = index;
+            // Each scene brings its own lighting settings.
+            RenderSettings.Reset();
             scenes[index].build();
         }
 

@@ -144,8 +144,17 @@ namespace UnityEngine
     public static class RenderSettings
     {
         static Material sky;
-        public static Color ambientLight { get; set; } = new Color(0.212f, 0.227f, 0.259f);
-        public static float ambientIntensity { get; set; } = 1f;
+        public static Color ambientLight { get; set; }
+        public static float ambientIntensity { get; set; }
+
+        static RenderSettings() => Reset();
+
+        internal static void Reset()
+        {
+            ambientLight = new Color(0.212f, 0.227f, 0.259f);
+            ambientIntensity = 1f;
+            sky = null;
+        }
 
         /// A scene starts with Unity's default skybox material.
         public static Material skybox

@@ -30,7 +30,7 @@ namespace Evmenia.CameraSystem
         private float creatorAngle;
         private float yaw;
         private float pitch = 15f;
-        private bool resetBehind = true;
+        private bool aimed;
 
         public void SetCreatorFocus(CreatorFocus value)
         {
@@ -49,19 +49,23 @@ namespace Evmenia.CameraSystem
         {
             if (CharacterCreatorUI.IsAnyCreatorOpen) { Place(); return; }
             if (!FindTarget()) return;
-            if (resetBehind)
-            {
-                // Leaving the creator starts the follow view behind the character's back.
-                Vector3 facing = target.forward;
-                yaw = Mathf.Atan2(facing.x, facing.z) * Mathf.Rad2Deg;
-                pitch = 15f;
-                resetBehind = false;
-            }
+            if (!aimed) AimBehind();
             yaw += Input.GetAxis("Mouse X") * mouseSensitivity;
             pitch = Mathf.Clamp(pitch - Input.GetAxis("Mouse Y") * mouseSensitivity, minPitch, maxPitch);
             Quaternion rotation = Quaternion.Euler(pitch, yaw, 0f);
             Vector3 pivot = target.position + Vector3.up * lookHeight;
             transform.SetPositionAndRotation(pivot - rotation * Vector3.forward * distance, rotation);
+        }
+
+        /// <summary>
+        /// The follow view starts behind the character's back.
+        /// </summary>
+        private void AimBehind()
+        {
+            Vector3 facing = target.forward;
+            yaw = Mathf.Atan2(facing.x, facing.z) * Mathf.Rad2Deg;
+            pitch = 15f;
+            aimed = true;
         }
 
         private bool FindTarget()
@@ -79,7 +83,9 @@ namespace Evmenia.CameraSystem
         private void Place()
         {
             if (!CharacterCreatorUI.IsAnyCreatorOpen || !FindTarget()) return;
-            resetBehind = true;
+            // Taken while the creator holds the character's facing: on the frame it closes the
+            // player already turns towards this camera's old place.
+            AimBehind();
             int i = (int)focus;
             ProceduralHuman human = target.GetComponent<ProceduralHuman>();
             float height = human != null ? human.heightCm / 100f : 1.75f;
