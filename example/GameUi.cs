@@ -116,10 +116,10 @@ namespace Example
             m.mobileHUD = Ui("MobileHUD", c, Mobile);
             Transform mh = m.mobileHUD.transform;
             Ui("Joystick", mh).AddComponent<SimpleJoystick>();
-            Btn("JumpButton", mh, () => PlayerController.Instance.PerformJump());
-            Btn("HitButton", mh, () => PlayerController.Instance.HandleHitInput());
-            Btn("BlockOnButton", mh, () => PlayerController.Instance.HandleBlockInput(true));
-            Btn("BlockOffButton", mh, () => PlayerController.Instance.HandleBlockInput(false));
+            Btn("JumpButton", mh, m.Click_Button_Jump);
+            Btn("HitButton", mh, m.Click_Hit_Button);
+            Btn("BlockOnButton", mh, () => m.Click_Block_Button(true));
+            Btn("BlockOffButton", mh, () => m.Click_Block_Button(false));
             Btn("BuildButton", mh, () => BuildingSystem.Instance.ToggleBuildMode());
             m.buttonMobileInteract = Btn("InteractButton", mh, m.Click_InteractButton).gameObject;
             m.buttonMobileInteract.SetActive(false);
@@ -127,7 +127,7 @@ namespace Example
             m.buttonMobileRangedAttack = Ui("RangedButtons", mh, false);
             Btn("RangedChargeButton", m.buttonMobileRangedAttack.transform, m.Click_RangedWeaponBeginCharge);
             Btn("RangedReleaseButton", m.buttonMobileRangedAttack.transform, m.Click_RangedWeaponRelease);
-            m.BuildingModeHUDMobile = Ui("BuildingModeHUDMobile", mh, false);
+            m.BuildingModeHUDMobile = Ui("MobileBuildingModeHUD", mh, false);
             Transform b = m.BuildingModeHUDMobile.transform;
             Btn("ExitBuildButton", b, m.Click_ExitBuildMode);
             Btn("PlaceButton", b, m.Click_PlaceObject);

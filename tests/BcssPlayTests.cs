@@ -111,7 +111,7 @@ namespace Tests
             Assert.True(AdvancedTPSCamera.Instance.fCamShakeImpulse > 0.1f);
         }
 
-        // Job 5: needs fall and show on the bars; thirst at zero hurts; death shows Game Over.
+        // Job 5: needs fall and show on the bars; thirst at zero hurts; death shows Game Over with restart and quit.
         [Fact]
         public void SurvivalStats()
         {
@@ -129,6 +129,10 @@ namespace Tests
             Do("button GameOverRestartButton");
             Assert.Equal(100f, St.CurrentHealth);
             Assert.DoesNotContain("GameOverPanel", Screen());
+            St.CurrentHealth = 1;
+            St.CurrentThirst = 0;
+            Do("run 3", "button GameOverQuitButton");
+            Assert.Equal("MainMenu", Scene);
         }
 
         // Job 6: swim water refills thirst and switches to swimming; leaving switches back.

@@ -131,7 +131,7 @@ namespace Tests
             Assert.Null(Inv.slots[0]);
             Assert.Null(Eq.equippedRightHandType);
             Assert.Contains("WarningText: Axe Broke!", Screen());
-            Assert.False(Host.Objects.Any(g => g.name == "WildNPC"));
+            Assert.DoesNotContain(Host.Objects, g => g.name == "WildNPC");
             Inv.DamageDurabilityBySlot(1, 50f);
             Assert.Equal(3, Amt(1));
             Inv.AddItem(ItemType.Shield);

@@ -135,7 +135,7 @@ namespace Tests
             Assert.DoesNotContain("Lamp", Do("run 0.2", "screen").Split("lights:")[1].Split('\n')[0]);
         }
 
-        [Fact] // 23 Spread: sunset throws one GainScript prefab up, and it is picked up as an item
+        [Fact] // 23 Spread: sunset throws one of the GainScript prefabs up as a pickup, which lands on the ground
         public void Spread()
         {
             Boot(G);
@@ -144,8 +144,9 @@ namespace Tests
             GameObject g = Host.Objects.Single(o => o.name.EndsWith("(Clone)") && o.GetComponent<DroppedItem>() != null);
             Assert.True(g.transform.position.y > 1.1f);
             Assert.Equal(-3f, g.transform.position.x, 0.5f);
+            Assert.StartsWith(g.GetComponent<DroppedItem>().itemType + "(", g.name);
             Do("run 3");
-            Assert.Equal(1, N(ItemType.Apple) + N(ItemType.Wood));
+            Assert.Equal(0.2f, g.transform.position.y, 0.05f);
         }
 
         [Fact] // 20 Save and Continue: pause-menu save, quit, Continue brings the game back
@@ -155,7 +156,7 @@ namespace Tests
             Vector3 p = At("Player");
             float t = DayNightManager.Instance.time;
             Assert.Contains("SaveNotificationText: Game Saved.", Do("press Escape", "button SaveButton", "screen"));
-            Do("button QuitButton", "button ContinueButton");
+            Do("button QuitButton", "button ContinueButton", "run 0.1");
             Assert.Equal(p.ToString(), At("Player").ToString());
             Assert.Equal(47, Coins);
             Assert.Equal(1, N(ItemType.Wood));

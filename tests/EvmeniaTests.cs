@@ -250,8 +250,7 @@ namespace Tests
             Walk("D", 3);
             Hp.Damage(50f);
             Assert.Contains("Neda sa", Do("run 7.8", "hold E", "screen"));
-            Do("release E", "run 0.2");
-            Do("press E", "run 3.7");
+            Do("release E", "run 0.2", "press E", "run 3.7");
             Assert.Equal(50f, Hp.Current);
             Assert.Contains("Oddych... 1", Screen());
             Do("run 0.4");

@@ -54,7 +54,7 @@ namespace BuildingCraftingAndSurvivalSystem
             if (look && GameManager.Instance != null && GameManager.Instance.mouseDeltaAction != null)
             {
                 Vector2 delta = GameManager.Instance.mouseDeltaAction.ReadValue<Vector2>();
-                
+                _yaw += delta.x * sensitivity;
                 _pitch = Mathf.Clamp(_pitch - delta.y * sensitivity, minPitch, maxPitch);
             }
 

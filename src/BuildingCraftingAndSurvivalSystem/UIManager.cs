@@ -486,6 +486,7 @@ namespace BuildingCraftingAndSurvivalSystem
             if (InventoryPanel != null) InventoryPanel.SetActive(false);
             if (CraftingPanel != null) CraftingPanel.SetActive(false);
             if (PausePanel != null) PausePanel.SetActive(false);
+            if (SettingsPanel != null) SettingsPanel.SetActive(false);
             if (ChestPanel != null) ChestPanel.SetActive(false);
 
             if (MerchantPanel != null) MerchantPanel.SetActive(false);
