@@ -135,6 +135,8 @@ namespace Example
         static List<GameObject> Slots(string panel)
         {
             UIManager ui = UIManager.Instance;
+            var list = new List<GameObject>();
+            if (ui == null) return list;
             Transform box = panel switch
             {
                 "inventory" => ui.InventorySlotContainer,
@@ -145,7 +147,6 @@ namespace Example
                 "crafting" => ui.CraftingSlotContainer,
                 _ => null,
             };
-            var list = new List<GameObject>();
             if (box == null || !box.gameObject.activeInHierarchy) return list;
             foreach (Transform child in box)
                 if (child != null && child.gameObject.activeSelf) list.Add(child.gameObject);
@@ -246,17 +247,25 @@ namespace Example
             var panels = Host.Objects.Where(g => g.activeInHierarchy && g.GetComponent<RectTransform>() != null &&
                                                  (g.name.EndsWith("Panel") || g.name.EndsWith("HUD"))).Select(g => g.name);
             sb.AppendLine("panels: " + string.Join(", ", panels));
-            // Texts, bar fills and icons in hierarchy order, so a slot's icon stands by its amount.
+            // A slot shows as one line under the name its commands use, e.g. "inventory[5]: [Wood] 2".
+            var slotOf = new Dictionary<GameObject, string>();
+            foreach (string panel in new[] { "hotbar", "inventory", "chestinv", "chest", "merchant", "crafting" })
+            {
+                List<GameObject> slots = Slots(panel);
+                for (int i = 0; i < slots.Count; i++) slotOf[slots[i]] = $"{panel}[{i}]";
+            }
             foreach (GameObject g in Host.Objects.Where(g => g.activeInHierarchy))
             {
-                Text t = g.GetComponent<Text>();
-                Image img = g.GetComponent<Image>();
-                if (t != null && t.enabled && !string.IsNullOrEmpty(t.text))
-                    sb.AppendLine($"  {g.name}: {t.text.Replace("\n", " | ")}");
-                else if (img != null && img.enabled && g.name.EndsWith("Fill"))
-                    sb.AppendLine($"  {g.name}: {img.fillAmount.ToString("0.00", Inv)}");
-                else if (img != null && img.enabled && img.sprite != null)
-                    sb.AppendLine($"  {g.name}: [{img.sprite.name}]");
+                if (slotOf.TryGetValue(g, out string slot))
+                {
+                    string shown = string.Join(" ", g.GetComponentsInChildren<Transform>().Select(c => Shown(c.gameObject)).Where(x => x != null));
+                    if (shown.Length > 0) sb.AppendLine($"  {slot}: {shown}");
+                    continue;
+                }
+                Transform up = g.transform.parent;
+                while (up != null && !slotOf.ContainsKey(up.gameObject)) up = up.parent;
+                string text = up == null ? Shown(g) : null;
+                if (text != null) sb.AppendLine($"  {g.name}: {text}");
             }
             foreach (Button b in Live<Button>())
                 sb.Append($"[{b.gameObject.name}{(b.interactable ? "" : " (off)")}] ");
@@ -295,6 +304,20 @@ namespace Example
                 }
             }
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// What one UI object shows: its text, its bar's fill (objects named *Fill) or its icon.
+        /// </summary>
+        static string Shown(GameObject g)
+        {
+            if (!g.activeInHierarchy) return null;
+            Text t = g.GetComponent<Text>();
+            Image img = g.GetComponent<Image>();
+            if (t != null && t.enabled && !string.IsNullOrEmpty(t.text)) return t.text.Replace("\n", " | ");
+            if (img != null && img.enabled && g.name.EndsWith("Fill")) return img.fillAmount.ToString("0.00", Inv);
+            if (img != null && img.enabled && img.sprite != null) return $"[{img.sprite.name}]";
+            return null;
         }
 
         static string C(Color c) => string.Format(Inv, "rgb({0:0.00}, {1:0.00}, {2:0.00})", c.r, c.g, c.b);
