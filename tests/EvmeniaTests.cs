@@ -16,6 +16,7 @@ namespace Tests
         static Vector3 Pos => P.transform.position;
         static Vector3 Cam => Camera.main.transform.position;
         static Bounds B(string n) => GameObject.Find(n).GetComponent<Renderer>().bounds;
+        static int Carried => (int)Inv.GetType().GetField("water", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Inv);
         static void Set(object o, string f, object v) =>
             o.GetType().GetField(f, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, v);
 
@@ -126,7 +127,7 @@ namespace Tests
             Assert.Contains("E - napit sa   |   F - nabrat vodu", Screen());
             Assert.Contains("Smad bol doplneny", Do("press E", "screen"));
             Assert.Contains("Nabral si jednu davku vody", Do("press F", "press F", "press F", "screen"));
-            Assert.Equal(4, Inv.Water);
+            Assert.Equal(4, Carried);
             Assert.Contains("Nadoba na vodu je plna", Do("press F", "screen"));
             GameObject fall = GameObject.Find("FallingWater");
             Assert.Contains("Pramen je zataraseny", Do("press G", "screen"));
@@ -136,7 +137,7 @@ namespace Tests
             Assert.True(B("WaterSurface").center.y < y - .2f);
             Assert.Contains("Nadrz je prazdna", Do("run 15", "press E", "screen"));
             Do("press F");
-            Assert.Equal(4, Inv.Water);
+            Assert.Equal(4, Carried);
             Assert.Contains("Pramen je znovu uvolneny", Do("press G", "screen"));
             Assert.Contains("E - napit sa", Do("run 5", "screen"));
             Assert.True(fall.activeSelf);
@@ -220,10 +221,10 @@ namespace Tests
             var res = Object.FindFirstObjectByType<WaterReservoir>();
             Put(new Vector3(-3.8f, 0f, 0f));
             Do("press F", "run 0.1");
-            Assert.Equal(1, Inv.Water);
+            Assert.Equal(1, Carried);
             Put(new Vector3(-4.2f, 0f, 0f));
             Do("press F", "press F", "press F", "press F", "run 0.1");
-            Assert.Equal(4, Inv.Water);
+            Assert.Equal(4, Carried);
             Set(Needs, "thirst", 50f);
             Set(res, "waterAmount", .2f);
             Do("press G", "run 2");

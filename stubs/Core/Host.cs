@@ -19,15 +19,12 @@ namespace UnityEngine
         static readonly List<(string name, Action build)> scenes = new List<(string, Action)>();
         static readonly Dictionary<(Type, string), MethodInfo[]> methods = new Dictionary<(Type, string), MethodInfo[]>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-        internal static readonly List<string> errors = new List<string>();
         internal static int activeScene = -1;
         static int pendingScene = -1;
         // Slack for float sums of frame steps (3 x 1/30 s must reach 0.1 s).
         const double Eps = 1e-5;
 
         public static bool QuitRequested { get; internal set; }
-        /// <summary>Debug.LogError messages and exceptions thrown by scripts since Reset.</summary>
-        public static IReadOnlyList<string> Errors => errors;
         public static IReadOnlyList<GameObject> Objects => gameObjects.FindAll(g => !g.destroyed);
         internal static string ActiveSceneName => activeScene >= 0 ? scenes[activeScene].name : "";
 
@@ -71,7 +68,6 @@ namespace UnityEngine
             invokes.Clear();
             scenes.Clear();
             resources.Clear();
-            errors.Clear();
             activeScene = pendingScene = -1;
             QuitRequested = false;
             Time.timeD = Time.unscaledD = 0;
@@ -218,7 +214,6 @@ namespace UnityEngine
             catch (TargetInvocationException e)
             {
                 Exception inner = e.InnerException ?? e;
-                errors.Add(inner.ToString());
                 Console.Error.WriteLine(inner);
             }
             return true;
@@ -269,7 +264,6 @@ namespace UnityEngine
                 }
                 catch (Exception ex)
                 {
-                    errors.Add(ex.ToString());
                     Console.Error.WriteLine(ex);
                     co.done = true;
                     return;
@@ -479,7 +473,7 @@ namespace UnityEngine
         {
             if (typeof(Object).IsAssignableFrom(type)) return v != null && map.TryGetValue(v, out object m) ? m : v;
             if (type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)) return v;
-            if (typeof(UnityEventBase).IsAssignableFrom(type)) return v == null ? null : Create(v.GetType()); // runtime listeners stay behind
+            if (typeof(UnityEvent).IsAssignableFrom(type)) return v == null ? null : Create(v.GetType()); // runtime listeners stay behind
             if (depth > 10 || typeof(Delegate).IsAssignableFrom(type) || type.IsInterface || type.IsPointer) return Skip;
             if (type.IsArray)
             {

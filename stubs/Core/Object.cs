@@ -19,7 +19,6 @@ namespace UnityEngine
         // Destroyed objects compare equal to null, as in Unity.
         public static bool operator ==(Object a, Object b) => Dead(a) || Dead(b) ? Dead(a) && Dead(b) : ReferenceEquals(a, b);
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !Dead(o);
         public override bool Equals(object o) => o is Object u ? this == u : o == null && destroyed;
         public override int GetHashCode() => id;
         public override string ToString() => name + " (" + GetType().Name + ")";
@@ -32,8 +31,6 @@ namespace UnityEngine
             (T)Host.Clone(original, parent, false, default, default);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
             (T)Host.Clone(original, null, true, position, rotation, true);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
-            (T)Host.Clone(original, parent, true, position, rotation, true);
 
         public static T FindFirstObjectByType<T>() where T : Object
         {
@@ -62,7 +59,7 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) => go.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>(bool includeInactive = false) => go.GetComponentInParent<T>(includeInactive);
+        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -96,8 +93,6 @@ namespace UnityEngine
         bool activeSelfFlag = true;
         public string tag = "Untagged";
         public int layer;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -142,8 +137,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (rc.m_Type0 != null && GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             if (type == typeof(RectTransform) && !(transform is RectTransform))
             {
                 ((RectTransform)Host.Create(type)).ReplaceOf(transform);
@@ -201,11 +195,11 @@ namespace UnityEngine
             foreach (Transform child in t.children) Collect(child, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>(bool includeInactive = false)
+        public T GetComponentInParent<T>()
         {
             for (Transform t = transform; t != null; t = t.parent)
             {
-                if (!includeInactive && !t.gameObject.activeInHierarchy) continue;
+                if (!t.gameObject.activeInHierarchy) continue;
                 T c = t.gameObject.GetComponent<T>();
                 if (c != null) return c;
             }
@@ -221,7 +215,6 @@ namespace UnityEngine
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             GameObject g = new GameObject(type.ToString());
-            g.AddComponent<MeshFilter>();
             g.AddComponent<MeshRenderer>();
             if (type == PrimitiveType.Sphere) g.AddComponent<SphereCollider>();
             else if (type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder) g.AddComponent<CapsuleCollider>();

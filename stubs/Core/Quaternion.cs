@@ -40,7 +40,6 @@ namespace UnityEngine
                 }
                 return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
             }
-            set { this = Euler(value); }
         }
 
         static float Wrap(float a)
@@ -124,12 +123,6 @@ namespace UnityEngine
             Vector3 t = 2f * Vector3.Cross(u, v);
             return v + q.w * t + Vector3.Cross(u, t);
         }
-
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-        public override bool Equals(object o) => o is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
-        public override int GetHashCode() => HashCode.Combine(x, y, z, w);
-        public override string ToString() => $"({x:F5}, {y:F5}, {z:F5}, {w:F5})";
     }
 
     public static class Mathf
@@ -143,11 +136,9 @@ namespace UnityEngine
         public static float Max(float a, float b) => a > b ? a : b;
         public static int Max(int a, int b) => a > b ? a : b;
         public static float Abs(float f) => MathF.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
         public static float Sqrt(float f) => MathF.Sqrt(f);
         public static float Sin(float f) => MathF.Sin(f);
-        public static float Atan(float f) => MathF.Atan(f);
         public static float Atan2(float y, float x) => MathF.Atan2(y, x);
         public static float Exp(float f) => MathF.Exp(f);
         // Unity rounds halves to even, as Math.Round does.
@@ -155,7 +146,6 @@ namespace UnityEngine
         public static int RoundToInt(float f) => (int)MathF.Round(f);
         public static int CeilToInt(float f) => (int)MathF.Ceiling(f);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0f;
@@ -169,9 +159,6 @@ namespace UnityEngine
             float d = Repeat(target - cur, 360f);
             return d > 180f ? d - 360f : d;
         }
-
-        public static float SmoothDamp(float cur, float target, ref float vel, float smoothTime) =>
-            SmoothDamp(cur, target, ref vel, smoothTime, Infinity, Time.deltaTime);
 
         // Critically damped spring, as a closed-form step of dt (the usual game-math approximation).
         public static float SmoothDamp(float cur, float target, ref float vel, float smoothTime, float maxSpeed, float dt)

@@ -12,7 +12,7 @@ namespace UnityEngine
         [System.NonSerialized] public Quaternion localRotation = Quaternion.identity;
         [System.NonSerialized] public Vector3 localScale = Vector3.one;
 
-        public Transform parent { get => parentT; set => SetParent(value, true); }
+        public Transform parent => parentT;
         public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public Vector3 position
@@ -28,7 +28,7 @@ namespace UnityEngine
         }
 
         public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 eulerAngles => rotation.eulerAngles;
         public Vector3 forward => rotation * Vector3.forward;
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
@@ -52,8 +52,6 @@ namespace UnityEngine
             this.position = position;
             this.rotation = rotation;
         }
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         public void SetParent(Transform p, bool worldPositionStays)
         {

@@ -23,7 +23,5 @@ namespace UnityEngine
         public static void Scroll(Vector2 delta) => InputState.ScrollDelta += delta;
 
         public static Vector2 MousePosition { get; set; } = new Vector2(960f, 540f);
-
-        public static void ReleaseAll() => InputState.Held.Clear();
     }
 }

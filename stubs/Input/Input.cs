@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) => InputState.Now.Contains(key);
         public static bool GetKeyDown(KeyCode key) => InputState.Down(key);
-        public static bool GetKeyUp(KeyCode key) => InputState.Up(key);
 
         public static bool GetButtonDown(string buttonName)
         {
@@ -47,9 +46,6 @@ namespace UnityEngine
         }
 
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static Vector3 mousePosition => HostInput.MousePosition;
     }
 
     public static class Cursor
@@ -68,15 +64,12 @@ namespace UnityEngine
             }
         }
 
-        /// Host extra: the texture last set by SetCursor (null = system arrow).
-        public static Texture2D texture { get; private set; }
-
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
     }
 
     public static class Screen
     {
-        public static int width { get; set; } = 1920;
-        public static int height { get; set; } = 1080;
+        public static int width { get; } = 1920;
+        public static int height { get; } = 1080;
     }
 }

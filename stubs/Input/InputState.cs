@@ -38,6 +38,5 @@ namespace UnityEngine
         }
 
         internal static bool Down(KeyCode k) => Now.Contains(k) && !Before.Contains(k);
-        internal static bool Up(KeyCode k) => !Now.Contains(k) && Before.Contains(k);
     }
 }

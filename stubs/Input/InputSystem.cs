@@ -19,12 +19,7 @@ namespace UnityEngine.InputSystem
         internal abstract Vector2 Sample(bool previous);
     }
 
-    public abstract class InputControl<TValue> : InputControl where TValue : struct
-    {
-        public abstract TValue ReadValue();
-    }
-
-    public class ButtonControl : InputControl<float>
+    public class ButtonControl : InputControl
     {
         readonly KeyCode[] keys;
         internal ButtonControl(params KeyCode[] keys) { this.keys = keys; }
@@ -36,10 +31,8 @@ namespace UnityEngine.InputSystem
             return Vector2.zero;
         }
 
-        public override float ReadValue() => Sample(false).x;
         public bool isPressed => Sample(false).x > 0f;
         public bool wasPressedThisFrame => isPressed && Sample(true).x == 0f;
-        public bool wasReleasedThisFrame => !isPressed && Sample(true).x > 0f;
     }
 
     public class KeyControl : ButtonControl
@@ -47,12 +40,12 @@ namespace UnityEngine.InputSystem
         internal KeyControl(params KeyCode[] keys) : base(keys) { }
     }
 
-    public class Vector2Control : InputControl<Vector2>
+    public class Vector2Control : InputControl
     {
         readonly Func<Vector2> read;
         internal Vector2Control(Func<Vector2> read) { this.read = read; }
         internal override Vector2 Sample(bool previous) => previous ? Vector2.zero : read();
-        public override Vector2 ReadValue() => read();
+        public Vector2 ReadValue() => read();
     }
 
     /// The "2DVector" composite: up/down/left/right parts, normalized like Unity's default mode.
@@ -80,7 +73,6 @@ namespace UnityEngine.InputSystem
         public KeyControl digit6Key { get; } = new KeyControl(KeyCode.Alpha6);
         public KeyControl digit7Key { get; } = new KeyControl(KeyCode.Alpha7);
         public KeyControl digit8Key { get; } = new KeyControl(KeyCode.Alpha8);
-        public KeyControl digit9Key { get; } = new KeyControl(KeyCode.Alpha9);
         public KeyControl ctrlKey { get; } = new KeyControl(KeyCode.LeftControl, KeyCode.RightControl);
     }
 
@@ -100,15 +92,8 @@ namespace UnityEngine.InputSystem
         readonly List<InputBinding> list = new List<InputBinding>();
         readonly List<InputControl> controls = new List<InputControl>();
 
-        public InputAction(string name = null, InputActionType type = InputActionType.Value, string binding = null)
-        {
-            this.name = name;
-            this.type = type;
-            if (binding != null) AddBinding(binding);
-        }
+        public InputAction(InputActionType type) { }
 
-        public string name { get; }
-        public InputActionType type { get; }
         public bool enabled { get; private set; }
         public IReadOnlyList<InputBinding> bindings => list;
 

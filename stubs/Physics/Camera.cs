@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
-        public float farClipPlane = 1000f;
 
         // The first enabled camera on an active object tagged MainCamera.
         public static Camera main
@@ -31,17 +30,6 @@ namespace UnityEngine
             Vector3 dir = (t.forward + t.right * (x * TanHalf * Aspect) + t.up * (y * TanHalf)).normalized;
             return new Ray(t.position + dir * nearClipPlane, dir);
         }
-
-        // Pixels from the bottom left, z the distance in front of the camera (negative behind it).
-        public Vector3 WorldToScreenPoint(Vector3 position)
-        {
-            Transform t = transform;
-            Vector3 v = position - t.position;
-            float z = Vector3.Dot(v, t.forward);
-            if (MathF.Abs(z) < 1e-6f) z = 1e-6f;
-            float x = Vector3.Dot(v, t.right) / (z * TanHalf * Aspect), y = Vector3.Dot(v, t.up) / (z * TanHalf);
-            return new Vector3((x + 1f) * 0.5f * Screen.width, (y + 1f) * 0.5f * Screen.height, z);
-        }
     }
 
     // Editor drawing: nothing is drawn here.
@@ -49,16 +37,11 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
         public static void DrawSphere(Vector3 center, float radius) { }
-        public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawLine(Vector3 from, Vector3 to) { }
     }
 }
 
 namespace UnityEngine.AI
 {
     // Record-only: there is no navigation mesh to carve.
-    public class NavMeshObstacle : Behaviour
-    {
-        public bool carving;
-    }
+    public class NavMeshObstacle : Behaviour { }
 }

@@ -9,15 +9,6 @@ namespace UnityEngine
         public bool enabled = true;
         public bool isTrigger;
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-        public Bounds bounds
-        {
-            get
-            {
-                if (!enabled || !gameObject.activeInHierarchy) return default;
-                Shape s = World();
-                return new Bounds(s.Center, s.hi - s.lo + Vector3.one * (2f * s.r));
-            }
-        }
 
         internal abstract Shape World();
         internal Vector3 At(Vector3 local) => transform.position + Vector3.Scale(local, transform.lossyScale);

@@ -96,14 +96,13 @@ namespace UnityEngine
     public static class Physics
     {
         public const int AllLayers = -1, DefaultRaycastLayers = -5;
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
         // Gap kept between a moved body and what stopped it.
         internal const float Skin = 0.005f;
         private static List<(Collider a, Collider b)> _touching = new List<(Collider a, Collider b)>();
 
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Query(ray.origin, ray.direction, maxDistance, 0f, 0, layerMask, queryTriggerInteraction, out hitInfo);
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
+            => Query(ray.origin, ray.direction, maxDistance, 0f, 0, layerMask, QueryTriggerInteraction.UseGlobal, out hitInfo);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -111,18 +110,17 @@ namespace UnityEngine
 
         // Like Unity, colliders the sphere already overlaps at the start are not reported.
         public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-            => Query(origin, direction, maxDistance, radius, 1, layerMask, queryTriggerInteraction, out hitInfo);
+            int layerMask = DefaultRaycastLayers)
+            => Query(origin, direction, maxDistance, radius, 1, layerMask, QueryTriggerInteraction.UseGlobal, out hitInfo);
 
         // Shapes are world-aligned, so a turned box is tested as the axis-aligned box around it.
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers)
         {
             Vector3 ax = orientation * new Vector3(halfExtents.x, 0f, 0f), ay = orientation * new Vector3(0f, halfExtents.y, 0f),
                 az = orientation * new Vector3(0f, 0f, halfExtents.z);
             Vector3 h = new Vector3(MathF.Abs(ax.x) + MathF.Abs(ay.x) + MathF.Abs(az.x), MathF.Abs(ax.y) + MathF.Abs(ay.y) + MathF.Abs(az.y),
                 MathF.Abs(ax.z) + MathF.Abs(ay.z) + MathF.Abs(az.z));
-            return Live(layerMask, queryTriggerInteraction).FindAll(c => Shape.Overlap(new Shape(center - h, center + h, 0f), c.World())).ToArray();
+            return Live(layerMask).FindAll(c => Shape.Overlap(new Shape(center - h, center + h, 0f), c.World())).ToArray();
         }
 
         public static bool CheckSphere(Vector3 position, float radius, int layerMask = DefaultRaycastLayers,

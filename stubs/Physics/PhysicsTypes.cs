@@ -12,8 +12,7 @@ namespace UnityEngine
         private Vector3 _dir;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; _dir = direction.normalized; }
         public Vector3 origin { get; set; }
-        public Vector3 direction { get => _dir; set => _dir = value.normalized; }
-        public Vector3 GetPoint(float distance) => origin + _dir * distance;
+        public Vector3 direction => _dir;
     }
 
     public struct RaycastHit
@@ -32,9 +31,9 @@ namespace UnityEngine
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
         public Vector3 center { get; set; }
         public Vector3 extents { get; set; }
-        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
-        public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+        public Vector3 size => extents * 2f;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
         public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
         public void Encapsulate(Vector3 point) => SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
         public void Encapsulate(Bounds bounds) { Encapsulate(bounds.min); Encapsulate(bounds.max); }
@@ -46,21 +45,9 @@ namespace UnityEngine
         private static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI",
             null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null, null,
             null, null, null, null, null, null, null, null };
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(_names, layerName);
-        public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? _names[layer] ?? "" : "";
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (var n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0) mask |= 1 << l;
-            }
-            return mask;
-        }
         // Host extra: names a user layer (Unity does this in the project's tag manager).
         public static void DefineLayer(int layer, string layerName) => _names[layer] = layerName;
     }

@@ -59,7 +59,6 @@ namespace UnityEngine
         }
 
         public void SetFloat(int id, float value) => floats[id] = value;
-        public void SetFloat(string name, float value) => SetFloat(StringToHash(name), value);
 
         /// Eases toward value, dampTime being roughly the time it takes.
         public void SetFloat(int id, float value, float dampTime, float deltaTime)
@@ -71,7 +70,6 @@ namespace UnityEngine
         public float GetFloat(int id) => floats.TryGetValue(id, out float v) ? v : 0f;
         public float GetFloat(string name) => GetFloat(StringToHash(name));
         public void SetBool(int id, bool value) => bools[id] = value;
-        public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
 
         /// Also true for a trigger still waiting (Unity keeps triggers as bools).
         public bool GetBool(int id) => bools.TryGetValue(id, out bool v) && v;
@@ -88,10 +86,6 @@ namespace UnityEngine
             }
             else bools[id] = true;
         }
-
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
-        public void ResetTrigger(int id) => bools.Remove(id);
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
 
         public bool isHuman => bones.Count > 0;
         public Transform GetBoneTransform(HumanBodyBones bone) => bones.TryGetValue(bone, out Transform t) ? t : null;

@@ -23,36 +23,20 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationClip : Object
-    {
-        public float length { get; set; }
-    }
+    public class AnimationClip : Object { }
 
-    /// Legacy Animation: the host adds named clips; a played clip runs for its length in game time.
+    /// Legacy Animation: clips by name (the host adds none); Play plays a clip that is there.
     public class Animation : Behaviour
     {
         readonly Dictionary<string, AnimationClip> clips = new Dictionary<string, AnimationClip>();
-        AnimationClip playing;
-        float started;
 
-        public void AddClip(AnimationClip clip, string newName) => clips[newName] = clip;
         public AnimationClip GetClip(string name) => clips.TryGetValue(name, out AnimationClip c) ? c : null;
-
-        public bool Play(string animation)
-        {
-            AnimationClip c = GetClip(animation);
-            if (c == null) return false;
-            playing = c;
-            started = Time.time;
-            return true;
-        }
-
-        public bool isPlaying => playing != null && Time.time < started + playing.length;
+        public bool Play(string animation) => GetClip(animation) != null;
     }
 
     public class AudioClip : Object
     {
-        public float length { get; set; }
+        public float length { get; }
     }
 
     public class AudioSource : Behaviour

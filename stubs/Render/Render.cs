@@ -14,7 +14,7 @@ namespace UnityEngine
         Material shared;
         bool own;
 
-        public bool enabled { get; set; } = true;
+        public bool enabled { get; } = true;
         public Material sharedMaterial { get => shared; set { shared = value; own = false; } }
 
         /// Like Unity, the first read gives this renderer its own copy of the shared material.
@@ -47,14 +47,6 @@ namespace UnityEngine
     public class MeshRenderer : Renderer { }
 
     public class SkinnedMeshRenderer : Renderer { }
-
-    public class Mesh : Object { }
-
-    public class MeshFilter : Component
-    {
-        public Mesh sharedMesh;
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
-    }
 
     public class Shader : Object
     {
@@ -94,51 +86,28 @@ namespace UnityEngine
     public class Texture2D : Texture
     {
         static Texture2D white;
-        readonly Color[] pixels;
-
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
             this.width = width;
             this.height = height;
-            pixels = new Color[width * height];
         }
 
-        public static Texture2D whiteTexture
-        {
-            get
-            {
-                if (white != null) return white;
-                white = new Texture2D(4, 4) { name = "UnityWhite" };
-                for (int i = 0; i < 16; i++) white.pixels[i] = Color.white;
-                return white;
-            }
-        }
+        public static Texture2D whiteTexture => white ??= new Texture2D(4, 4, TextureFormat.RGBA32, true) { name = "UnityWhite" };
 
-        // Pixels outside the texture are ignored.
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
+        // Record-only: nothing reads pixels back.
+        public void SetPixel(int x, int y, Color color) { }
 
         public void Apply() { }
     }
 
     public sealed class Sprite : Object { }
 
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
+    public class Font : Object { }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
-        public Color color = Color.white;
     }
 
     public static class RenderSettings

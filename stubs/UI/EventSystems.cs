@@ -11,21 +11,16 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : MonoBehaviour { }
 
-    public class BaseEventData
-    {
-        public BaseEventData(EventSystem eventSystem) { }
-    }
-
     /// The host fills it in and calls the handlers, as the EventSystem would.
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public enum InputButton { Left, Right, Middle }
 
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public PointerEventData(EventSystem eventSystem) { }
 
         public InputButton button;
         public int clickCount;
-        public Vector2 position, delta;
+        public Vector2 position;
         public GameObject pointerDrag;
     }
 }

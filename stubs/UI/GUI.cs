@@ -23,7 +23,6 @@ namespace UnityEngine
     {
         public static GUIContent none => new GUIContent("");
         public string text;
-        public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
     }
 
@@ -67,7 +66,7 @@ namespace UnityEngine
 
         public static IReadOnlyList<string> Drawn => drawn;
         public static Color color { get; set; } = Color.white;
-        public static GUISkin skin { get => defaultSkin ??= new GUISkin(); set => defaultSkin = value; }
+        public static GUISkin skin => defaultSkin ??= new GUISkin();
 
         public static void HostClick(string label) => click = label;
         public static void HostType(string text) => typed = text;

@@ -24,7 +24,6 @@ namespace Evmenia.Survival
         public List<LootEntry> loot = new List<LootEntry>();
 
         private int water;
-        public int Water => water;
 
         private void Awake()
         {
