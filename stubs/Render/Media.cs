@@ -41,8 +41,6 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        /// Host extra: what played, "object: clip" in order, for the host to read and clear.
-        public static readonly List<string> Played = new List<string>();
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
@@ -56,15 +54,9 @@ namespace UnityEngine
         {
             playing = clip != null;
             started = Time.unscaledTime;
-            Log(clip);
         }
 
         public void Stop() => playing = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => Log(clip);
-
-        void Log(AudioClip c)
-        {
-            if (c != null) Played.Add(gameObject.name + ": " + c.name);
-        }
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 }
