@@ -7,12 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class BcssPlayTests : Play
+    public class BcssPlayTests : BcssPlay
     {
-        const string G = "EvmeniaSurvivalTutorialBase";
-        static InventorySystem Inv => InventorySystem.Instance;
-        static PlayerEquipment Eq => PlayerEquipment.Instance;
-        static PlayerStats St => PlayerStats.Instance;
         static Vector3 P => PlayerController.Instance.transform.position;
         static string Scene => SceneManager.GetActiveScene().name;
 
@@ -23,7 +19,6 @@ namespace Tests
         static string Val(string name) =>
             Screen().Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(name + ": "))?.Substring(name.Length + 2).Trim();
 
-        static void Collect() => Do("run 1", "hold S", "run 0.4", "release S", "run 1", "hold W", "run 0.4", "release W", "run 1");
 
         static void Hits(int n)
         {

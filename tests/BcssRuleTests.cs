@@ -5,15 +5,12 @@ using Xunit;
 
 namespace Tests
 {
-    public class BcssRuleTests : Play
+    public class BcssRuleTests : BcssPlay
     {
-        static InventorySystem Inv => InventorySystem.Instance;
-        static PlayerEquipment Eq => PlayerEquipment.Instance;
-        static PlayerStats St => PlayerStats.Instance;
 
         static InventorySystem Game()
         {
-            Boot("EvmeniaSurvivalTutorialBase");
+            Boot(G);
             Do("run 1");
             return Inv;
         }

@@ -7,11 +7,8 @@ using Xunit;
 
 namespace Tests
 {
-    public class BcssSystemRuleTests : Play
+    public class BcssSystemRuleTests : BcssPlay
     {
-        const string G = "EvmeniaSurvivalTutorialBase";
-
-        static InventorySystem Inv => InventorySystem.Instance;
 
         static int N(ItemType t) => Inv.GetItemCount(t);
 
@@ -189,7 +186,7 @@ namespace Tests
             Assert.Equal(ItemType.Sword, PlayerEquipment.Instance.equippedRightHandType);
             Assert.Equal(0, N(ItemType.WoodWall));
             Assert.Equal(wall, Bs.PlacedObjects.Single().position);
-            Assert.Single(Host.Objects.Where(o => o.name == "WoodWall(Clone)" && o.transform.position == wall));
+            Assert.Single(Host.Objects, o => o.name == "WoodWall(Clone)" && o.transform.position == wall);
             Assert.Equal(4, Object.FindFirstObjectByType<ChestStorage>().slots[0].amount);
             Assert.Equal(3, DayNightManager.Instance.day);
             Assert.InRange(DayNightManager.Instance.time, 50000f, 50200f);

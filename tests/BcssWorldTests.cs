@@ -5,17 +5,15 @@ using Xunit;
 
 namespace Tests
 {
-    public class BcssWorldTests : Play
+    public class BcssWorldTests : BcssPlay
     {
-        const string G = "EvmeniaSurvivalTutorialBase";
-        static readonly string[] Collect = { "run 1", "hold S", "run 0.4", "release S", "run 1", "hold W", "run 0.4", "release W", "run 1" };
 
         static int N(ItemType t) => InventorySystem.Instance.slots.Where(s => s != null && s.itemType == t).Sum(s => s.amount);
 
         static void Start(params string[] more)
         {
             Boot(G);
-            Do(Collect);
+            Collect();
             Do(more);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BuildingCraftingAndSurvivalSystem;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -44,5 +45,19 @@ namespace Tests
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
             try { Directory.Delete(SaveFolder, true); } catch (IOException) { }
         }
+    }
+
+    /// <summary>
+    /// The game scene and what its tests reach for.
+    /// </summary>
+    public abstract class BcssPlay : Play
+    {
+        protected const string G = "EvmeniaSurvivalTutorialBase";
+        protected static InventorySystem Inv => InventorySystem.Instance;
+        protected static PlayerEquipment Eq => PlayerEquipment.Instance;
+        protected static PlayerStats St => PlayerStats.Instance;
+
+        // Walks back over the coin bag, apple and axe lying behind the spawn, and returns.
+        protected static void Collect() => Do("run 1", "hold S", "run 0.4", "release S", "run 1", "hold W", "run 0.4", "release W", "run 1");
     }
 }
