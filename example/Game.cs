@@ -120,10 +120,7 @@ namespace Example
             Button b = Live<Button>().FirstOrDefault(x => x.gameObject.name == name);
             if (b == null) return "no button on screen: " + name;
             if (!b.interactable) return "button is disabled: " + name;
-            var data = new PointerEventData(null) { button = PointerEventData.InputButton.Left, position = HostInput.MousePosition };
-            foreach (var h in b.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
             b.onClick.Invoke();
-            foreach (var h in b.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
             Frame();
             return "";
         }
