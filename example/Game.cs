@@ -295,7 +295,7 @@ namespace Example
                     if (g.transform.lossyScale != Vector3.one) sb.Append($" size {V(g.transform.lossyScale)}");
                     Renderer r = g.GetComponent<Renderer>();
                     if (r != null && !r.enabled) sb.Append(" hidden");
-                    else if (r != null && r.sharedMaterial != null && !string.IsNullOrEmpty(r.sharedMaterial.name)) sb.Append($" {r.sharedMaterial.name}");
+                    else if (r != null && r.sharedMaterial != null && !string.IsNullOrEmpty(r.sharedMaterial.name) && !r.sharedMaterial.name.EndsWith("(Instance)")) sb.Append($" {r.sharedMaterial.name}");
                     if (r != null && r.sharedMaterial != null && r.sharedMaterial.color != Color.white) sb.Append($" {C(r.sharedMaterial.color)}");
                     sb.AppendLine();
                 }
