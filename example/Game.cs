@@ -76,14 +76,19 @@ namespace Example
                     return "";
                 case "button":
                     return ClickButton(rest);
+                // OnGUI answers in the frame it draws, so a second frame draws what the answer changed.
                 case "gui":
-                    GUI.HostClick(rest); Frame();
+                    int buttons = GUI.Drawn.Count(d => d.StartsWith("button: "));
+                    bool byPlace = rest.StartsWith("#") && int.TryParse(rest.Substring(1), out int k) && k < buttons;
+                    if (!byPlace && !GUI.Drawn.Contains("button: " + rest)) return "no gui button on screen: " + rest;
+                    GUI.HostClick(rest); Frame(); Frame();
                     return "";
                 case "type":
-                    GUI.HostType(rest); Frame();
+                    GUI.HostType(rest); Frame(); Frame();
                     return "";
                 case "slider":
-                    GUI.HostSlider(int.Parse(a[1], Inv), F(a[2])); Frame();
+                    if (!GUI.Drawn.Any(d => d.StartsWith($"slider[{a[1]}]"))) return "no gui slider on screen: " + a[1];
+                    GUI.HostSlider(int.Parse(a[1], Inv), F(a[2])); Frame(); Frame();
                     return "";
                 case "slot":
                     return ClickSlot(a[1], int.Parse(a[2], Inv), a.Length > 3 ? a[3] : "left");
@@ -268,7 +273,18 @@ namespace Example
                 sb.Append($"[{b.gameObject.name}{(b.interactable ? "" : " (off)")}] ");
             sb.AppendLine();
             if (GUI.Drawn.Count > 0)
-                sb.AppendLine("gui: " + string.Join(" / ", GUI.Drawn));
+            {
+                // A label that several buttons share also shows each one's place, which `gui #k` clicks.
+                var drawn = new List<string>();
+                int k = 0;
+                foreach (string d in GUI.Drawn)
+                {
+                    if (!d.StartsWith("button: ")) { drawn.Add(d); continue; }
+                    drawn.Add(GUI.Drawn.Count(x => x == d) > 1 ? $"{d} (#{k})" : d);
+                    k++;
+                }
+                sb.AppendLine("gui: " + string.Join(" / ", drawn));
+            }
             sb.Append($"sky: ambient {C(RenderSettings.ambientLight)} exposure {RenderSettings.skybox.GetFloat("_Exposure").ToString("0.00", Inv)}; lights:");
             foreach (Light l in Live<Light>())
                 if (l.enabled) sb.Append($" {l.gameObject.name} {l.intensity.ToString("0.00", Inv)}");
@@ -319,6 +335,6 @@ namespace Example
 
         static string C(Color c) => string.Format(Inv, "rgb({0:0.00}, {1:0.00}, {2:0.00})", c.r, c.g, c.b);
 
-        static string V(Vector3 v) => string.Format(Inv, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
+        static string V(Vector3 v) => string.Format(Inv, "({0:0.00}, {1:0.00}, {2:0.00})", v.x, v.y, v.z);
     }
 }

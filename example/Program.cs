@@ -24,7 +24,9 @@ namespace Example
             while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 if (line.Trim() == "quit") break;
-                Console.Write(Game.Do(line));
+                string shown = Game.Do(line);
+                // The screen print ends its own lines; a one-line answer gets its line end here.
+                Console.Write(shown.Length == 0 || shown.EndsWith("\n") ? shown : shown + "\n");
             }
             return 0;
         }

@@ -50,7 +50,7 @@ namespace Tests
         public void Building()
         {
             Start("mouse -300 0", "press E", "slot merchant 2", "slot merchant 2", "press Escape", "press 3", "run 0.2");
-            Assert.Contains("WallPanel at (-4.0, 1.0, 4.0) size (1.0, 2.0, 0.2) GhostValid", Screen());
+            Assert.Contains("WallPanel at (-4.00, 1.00, 4.00) size (1.00, 2.00, 0.20) GhostValid", Screen());
             Do("click", "run 0.2");
             Assert.Equal(1, N(ItemType.WoodWall));
             Assert.Contains("DeleteHintText: RMB to Delete: WoodWall", Screen());
