@@ -260,7 +260,7 @@ namespace Example
             {
                 if (slotOf.TryGetValue(g, out string slot))
                 {
-                    string shown = string.Join(" ", g.GetComponentsInChildren<Transform>().Select(c => Shown(c.gameObject)).Where(x => x != null));
+                    string shown = string.Join(" ", g.GetComponentsInChildren<Transform>().Select(c => SlotPart(c.gameObject)).Where(x => x != null));
                     if (shown.Length > 0) sb.AppendLine($"  {slot}: {shown}");
                     continue;
                 }
@@ -331,6 +331,18 @@ namespace Example
             if (img != null && img.enabled && g.name.EndsWith("Fill")) return img.fillAmount.ToString("0.00", Inv);
             if (img != null && img.enabled && img.sprite != null) return $"[{img.sprite.name}]";
             return null;
+        }
+
+        /// <summary>
+        /// A slot's part, said as what it is: "x3" for an amount, "key 2", "price 5", "durability 0.50".
+        /// </summary>
+        static string SlotPart(GameObject g)
+        {
+            string shown = Shown(g);
+            if (shown == null || shown.StartsWith("[") || shown.Equals(g.name, StringComparison.OrdinalIgnoreCase) ||
+                g.name is "Title" or "Name" or "Ingredients" or "TradeText")
+                return shown;
+            return g.name == "Amount" ? "x" + shown : g.name.Replace("Fill", "").ToLowerInvariant() + " " + shown;
         }
 
         static string C(Color c) => string.Format(Inv, "rgb({0:0.00}, {1:0.00}, {2:0.00})", c.r, c.g, c.b);

@@ -68,9 +68,12 @@ namespace Example
             m.InventoryPanel = Ui("InventoryPanel", c, false);
             Label("InventoryTitle", m.InventoryPanel.transform, "Inventory");
             m.InventorySlotContainer = Ui("InventorySlots", m.InventoryPanel.transform).transform;
+            // Each panel's close button, which a touch screen has in place of Escape.
+            Btn("CloseInventoryButton", m.InventoryPanel.transform, m.CloseInventory);
             m.CraftingPanel = Ui("CraftingPanel", c, false);
             Label("CraftingTitle", m.CraftingPanel.transform, "Crafting");
             m.CraftingSlotContainer = Ui("CraftingSlots", m.CraftingPanel.transform).transform;
+            Btn("CloseCraftingButton", m.CraftingPanel.transform, m.CloseCrafting);
             // UIManager wires the tab buttons itself in Start.
             m.TabButtonPanel = Ui("TabButtonPanel", c, false);
             m.Tab_Inventory = Btn("Tab_Inventory", m.TabButtonPanel.transform);
@@ -81,12 +84,14 @@ namespace Example
             m.ChestStorageContainer = Ui("ChestSlots", m.ChestPanel.transform).transform;
             Label("ChestInventoryTitle", m.ChestPanel.transform, "Inventory");
             m.ChestPlayerInventoryContainer = Ui("ChestInventorySlots", m.ChestPanel.transform).transform;
+            Btn("CloseChestButton", m.ChestPanel.transform, m.CloseChestPanel);
 
             m.MerchantPanel = Ui("MerchantPanel", c, false);
             m.MerchantBuyTabButton = Btn("BuyTabButton", m.MerchantPanel.transform, m.Click_MerchantBuyTab);
             m.MerchantSellTabButton = Btn("SellTabButton", m.MerchantPanel.transform, m.Click_MerchantSellTab);
             Label("MerchantTitle", m.MerchantPanel.transform, "Merchant");
             m.MerchantItemContainer = Ui("MerchantSlots", m.MerchantPanel.transform).transform;
+            Btn("CloseMerchantButton", m.MerchantPanel.transform, m.CloseMerchantPanel);
 
             m.BuildingModeHUD = Ui("BuildingModeHUD", c, false);
             m.BuildingModeHUDText = Label("BuildingModeHUDText", m.BuildingModeHUD.transform);
@@ -121,6 +126,8 @@ namespace Example
             Btn("BlockOnButton", mh, () => m.Click_Block_Button(true));
             Btn("BlockOffButton", mh, () => m.Click_Block_Button(false));
             Btn("BuildButton", mh, () => BuildingSystem.Instance.ToggleBuildMode());
+            Btn("InventoryButton", mh, m.ToggleInventory);
+            Btn("PauseButton", mh, m.TogglePause);
             m.buttonMobileInteract = Btn("InteractButton", mh, m.Click_InteractButton).gameObject;
             m.buttonMobileInteract.SetActive(false);
             // Hold the bow with one button, shoot with the other.

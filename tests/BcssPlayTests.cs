@@ -193,7 +193,7 @@ namespace Tests
             Collect();
             Do("press 2");
             Assert.Equal(ItemType.Axe, Eq.equippedRightHandType);
-            Assert.Contains("hotbar[1]: [Axe] Axe 2 equipped", Screen());
+            Assert.Contains("hotbar[1]: [Axe] Axe key 2 equipped", Screen());
             Do("press 2");
             Assert.Null(Eq.equippedRightHandType);
             St.CurrentHealth = 90;
