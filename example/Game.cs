@@ -206,8 +206,7 @@ namespace Example
             foreach (var h in src.GetComponents<IDragHandler>()) h.OnDrag(data);
             if (dst != null)
                 foreach (var h in dst.GetComponents<IDropHandler>()) h.OnDrop(data);
-            if (src != null)
-                foreach (var h in src.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+            foreach (var h in src.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
             Frame();
             return "";
         }

@@ -24,7 +24,13 @@ namespace Example
             while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 if (line.Trim() == "quit") break;
-                string shown = Game.Do(line);
+                string shown;
+                try { shown = Game.Do(line); }
+                // A command missing a number or a name is answered, not fatal.
+                catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+                {
+                    shown = "can't read that command (README lists them): " + line.Trim();
+                }
                 // The screen print ends its own lines; a one-line answer gets its line end here.
                 Console.Write(shown.Length == 0 || shown.EndsWith("\n") ? shown : shown + "\n");
             }
