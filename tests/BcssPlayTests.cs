@@ -119,14 +119,14 @@ namespace Tests
             Assert.True(St.CurrentHealth < 100f);
             Assert.Equal((St.CurrentHealth / 100f).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture), Val("HealthBarFill"));
             St.CurrentHealth = 1;
-            Do("run 3");
+            Do("run 3.5");
             Assert.Contains("GameOverText: Game Over", Screen());
             Do("button GameOverRestartButton");
             Assert.Equal(100f, St.CurrentHealth);
             Assert.DoesNotContain("GameOverPanel", Screen());
             St.CurrentHealth = 1;
             St.CurrentThirst = 0;
-            Do("run 3", "button GameOverQuitButton");
+            Do("run 3.5", "button GameOverQuitButton");
             Assert.Equal("MainMenu", Scene);
         }
 

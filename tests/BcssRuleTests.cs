@@ -67,6 +67,23 @@ namespace Tests
             Assert.Equal(69, Inv.slots.Where(s => s?.itemType == ItemType.Wood).Sum(s => s.amount));
         }
 
+        // Counting and taking run over every stack: a split stack still crafts; short of the total nothing is taken.
+        [Fact]
+        public void SplitStacksCount()
+        {
+            Game();
+            Inv.AddItem(ItemType.Wood, 1);
+            Inv.AddItem(ItemType.Stone, 2);
+            Do("press Tab", "hold LeftControl", "drag inventory 1 inventory 5", "release LeftControl");
+            Assert.Equal(1, Amt(5));
+            Assert.Equal(2, Inv.GetItemCount(ItemType.Stone));
+            Assert.False(Inv.RemoveItem(ItemType.Stone, 3));
+            Assert.Equal(1, Amt(1));
+            Do("button Tab_Crafting", "slot crafting 2");
+            Assert.Equal(0, Inv.GetItemCount(ItemType.Stone));
+            Assert.Equal(1, Inv.GetItemCount(ItemType.StonePickaxe));
+        }
+
         // Full inventory: what fits is kept, the rest refused; a pickup then says "Inventory Full" and coins still come in.
         [Fact]
         public void FullInventory()
@@ -112,6 +129,23 @@ namespace Tests
             Do("mouseup right");
             St.TakeDamage(50);
             Assert.Equal(68f, St.CurrentHealth, 3);
+        }
+
+        // Thirst at zero costs ThirstDamageRate a second of game time, less worn armour; a paused game costs nothing.
+        [Fact]
+        public void ThirstDamage()
+        {
+            Game();
+            Inv.AddItem(ItemType.ChestArmor);
+            Eq.Equip(ItemType.ChestArmor, 0);
+            St.CurrentThirst = 0;
+            Do("run 0.5");
+            Assert.Equal(99.3f, St.CurrentHealth, 0.01f);
+            Do("press Escape");
+            float health = St.CurrentHealth, wear = Inv.slots[0].durability;
+            Do("run 1");
+            Assert.Equal(health, St.CurrentHealth);
+            Assert.Equal(wear, Inv.slots[0].durability);
         }
 
         // Durability: a hit wears the weapon in hand; at zero it breaks, leaves the hand and warns; items without durability keep.

@@ -121,7 +121,7 @@ namespace Tests
             Assert.Equal(2, N(ItemType.WoodWall));
         }
 
-        [Fact] // Day and night: the hour sets sun, exposure and ambient; sunset and sunrise fire once each; midnight counts a day; Sleep goes to 06:00
+        [Fact] // Day and night: the hour sets sun, exposure and ambient; sunset and sunrise fire once each; midnight, reached exactly, reads 00:00 and counts a day; Sleep goes to 06:00
         public void Clock()
         {
             Game();
@@ -140,9 +140,10 @@ namespace Tests
             Assert.Equal(1, set);
             Assert.Equal(0f, RenderSettings.skybox.GetFloat("_Exposure"));
             Assert.True(RenderSettings.ambientLight.r < 0.3f);
-            d.time = 86390f;
-            Do("run 0.1");
+            d.time = 86376f;
+            Do("run 0.03");
             Assert.Equal(1, d.day);
+            Assert.Equal("00:00", d.timetext.text);
             Assert.Equal(1f, d.Sun.intensity, 0.02f);
             d.time = 21500f;
             Do("run 0.2");

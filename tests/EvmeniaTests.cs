@@ -243,15 +243,16 @@ namespace Tests
             Assert.InRange(Needs.Thirst - t, 34.9f, 35f);
         }
 
-        // Rules of rest: refused within 8 s of damage; heals fully only after its 4 s.
+        // Rules of rest: refused within 8 s of damage, saying so for a moment; heals fully only after its 4 s.
         [Fact]
         public void RestRules()
         {
             Enter();
             Walk("D", 3);
             Hp.Damage(50f);
-            Assert.Contains("Neda sa", Do("run 7.8", "hold E", "screen"));
-            Do("release E", "run 0.2", "press E", "run 3.7");
+            Assert.Contains("Neda sa", Do("run 7.8", "press E", "run 1", "screen"));
+            Assert.Contains("E - oddychnut", Do("run 1", "screen"));
+            Do("press E", "run 3.7");
             Assert.Equal(50f, Hp.Current);
             Assert.Contains("Oddych... 1", Screen());
             Do("run 0.4");

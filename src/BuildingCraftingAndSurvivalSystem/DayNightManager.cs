@@ -137,9 +137,9 @@ namespace BuildingCraftingAndSurvivalSystem
             // speed scales real time; at 128, one real second moves 128 game seconds, so a full
             // day lasts 675 real seconds.
             time += Time.deltaTime * speed;
-            // Crossing midnight wraps time to zero and counts one day, so the day counter rises
-            // exactly once per cycle.
-            if (time > 86400)
+            // Reaching midnight wraps time to zero and counts one day, so the day counter rises
+            // exactly once per cycle and the clock never reads 24:00.
+            if (time >= 86400)
             {
                 day++;
                 time = 0;

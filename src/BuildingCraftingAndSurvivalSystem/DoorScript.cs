@@ -68,7 +68,7 @@ namespace BuildingCraftingAndSurvivalSystem
                     audioSource.PlayOneShot(door_Open);
 
 
-                // MainCollider is re-enabled only through ActivateColliderBack.
+                // MainCollider stays off while open; closing turns it back on.
                 if (MainCollider != null)
                     MainCollider.enabled = false;
             }
@@ -86,8 +86,10 @@ namespace BuildingCraftingAndSurvivalSystem
                 if (audioSource != null && door_Close != null)
                     audioSource.PlayOneShot(door_Close);
 
+                // The close clip's ActivateColliderBack event turns the collider on at its end;
+                // without the clip the door is shut at once and solid again.
                 if (MainCollider != null)
-                    MainCollider.enabled = false;
+                    MainCollider.enabled = anim == null || anim.GetClip("Door_Close") == null;
             }
         }
     }

@@ -124,23 +124,21 @@ namespace BuildingCraftingAndSurvivalSystem
 
         public bool RemoveItem(ItemType itemType, int amount = 1)
         {
-            for (int i = 0; i < slots.Count; i++)
+            // The total over all stacks must cover the amount, or nothing is taken.
+            if (GetItemCount(itemType) < amount) return false; // Not enough
+            for (int i = 0; i < slots.Count && amount > 0; i++)
             {
                 if (slots[i] != null && slots[i].itemType == itemType)
                 {
-                    // Only the first slot of this type is checked, so a total split across several
-                    // stacks can still return false here.
-                    if (slots[i].amount < amount) return false; // Not enough
-
-                    slots[i].amount -= amount;
+                    int take = Mathf.Min(slots[i].amount, amount);
+                    slots[i].amount -= take;
+                    amount -= take;
                     if (slots[i].amount <= 0)
                         slots[i] = null; // Destroy slot if 0
-
-                    OnInventoryChanged?.Invoke();
-                    return true;
                 }
             }
-            return false;
+            OnInventoryChanged?.Invoke();
+            return true;
         }
 
         public void RemoveItemBySlot(int slotIndex, int amount = 1)
@@ -159,13 +157,13 @@ namespace BuildingCraftingAndSurvivalSystem
 
         public int GetItemCount(ItemType itemType)
         {
+            int total = 0;
             foreach (var slot in slots)
             {
-                // Returns the amount in the first matching slot only, not the total over all
-                // stacks.
-                if (slot != null && slot.itemType == itemType) return slot.amount;
+                // The total over all stacks of this type.
+                if (slot != null && slot.itemType == itemType) total += slot.amount;
             }
-            return 0;
+            return total;
         }
 
         public bool HasItems(List<RecipeIngredient> ingredients)

@@ -84,9 +84,9 @@ namespace BuildingCraftingAndSurvivalSystem
             OnThirstChanged?.Invoke(CurrentThirst, MaxThirst);
             UIManager.Instance?.UpdateThirstBar(CurrentThirst, MaxThirst);
 
-            // At zero thirst damage is per second, 2 by default, but the armour floor of 1 per
-            // call makes it at least 1 each frame.
-            if (CurrentThirst <= 0)
+            // At zero thirst damage is per second of game time, 2 by default; a paused frame
+            // (deltaTime 0) costs nothing, not even armour wear.
+            if (CurrentThirst <= 0 && Time.deltaTime > 0f)
                 TakeDamage(ThirstDamageRate * Time.deltaTime);
         }
 
@@ -137,9 +137,9 @@ namespace BuildingCraftingAndSurvivalSystem
             float armorReduction = PlayerEquipment.Instance != null
                 ? PlayerEquipment.Instance.GetArmorReduction()
                 : 0f;
-            // Armour is a percentage clamped to 0–100 and every unblocked hit deals at least 1;
-            // e.g. 10 damage at 30% armour gives 7, and at 100% armour still 1.
-            float actualDamage = Mathf.Max(1f, damage * (1f - Mathf.Clamp(armorReduction, 0f, 100f) / 100f));
+            // Armour is a percentage clamped to 0–100 and every unblocked hit of 1 or more deals
+            // at least 1; e.g. 10 damage at 30% armour gives 7, and at 100% armour still 1.
+            float actualDamage = Mathf.Max(damage >= 1f ? 1f : 0f, damage * (1f - Mathf.Clamp(armorReduction, 0f, 100f) / 100f));
 
             CurrentHealth = Mathf.Clamp(CurrentHealth - actualDamage, 0, MaxHealth);
 

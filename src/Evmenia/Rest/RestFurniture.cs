@@ -18,6 +18,7 @@ namespace Evmenia.Rest
         private ThirdPersonController playerController;
         private bool resting;
         private string message;
+        private float messageUntil;
         private void Start()
         {
             // Takes the first Health found as the player, which assumes only the player has one.
@@ -31,13 +32,17 @@ namespace Evmenia.Rest
             // overwritten.
             if (resting || playerHealth == null) return;
             float distance = Vector3.Distance(transform.position, playerHealth.transform.position);
-            message = distance <= useDistance ? "E - oddychnut si na posteli" : string.Empty;
+            // A refusal stays up for its moment before the prompt comes back.
+            if (Time.time >= messageUntil) message = distance <= useDistance ? "E - oddychnut si na posteli" : string.Empty;
             if (distance <= useDistance && Input.GetKeyDown(KeyCode.E))
             {
                 // With the default of 8, rest is refused until 8 seconds have passed since the
                 // last damage.
                 if (Time.time - playerHealth.LastDamageTime < safeTimeAfterDamage)
+                {
                     message = "Neda sa oddychovat v nebezpecenstve";
+                    messageUntil = Time.time + 1.8f;
+                }
                 else StartCoroutine(Rest());
             }
         }
