@@ -18,6 +18,7 @@ namespace Example
     {
         public const float FramesPerSecond = 30f;
         static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        static bool sceneBuilt;
 
         /// <summary>
         /// Builds the scene list in build-index order and loads the named scene.
@@ -26,14 +27,33 @@ namespace Example
         {
             Host.Reset();
             Scenes.Mobile = mobile;
-            Host.RegisterScene("MainMenu", Scenes.BuildMainMenu);
-            Host.RegisterScene("EvmeniaSurvivalTutorialBase", Scenes.BuildGame);
-            Host.RegisterScene("Evmenia", Scenes.BuildEvmenia);
+            Host.RegisterScene("MainMenu", Built(Scenes.BuildMainMenu));
+            Host.RegisterScene("EvmeniaSurvivalTutorialBase", Built(Scenes.BuildGame));
+            Host.RegisterScene("Evmenia", Built(Scenes.BuildEvmenia));
             Host.LoadScene(scene);
             Frame();
         }
 
-        static void Frame() => Host.Frame(1f / FramesPerSecond);
+        static Action Built(Action build) => () => { build(); sceneBuilt = true; };
+
+        // A scene that a frame loads gets its own first frame too, so that what follows sees it
+        // as a player would, started.
+        static void Frame()
+        {
+            do
+            {
+                sceneBuilt = false;
+                Host.Frame(1f / FramesPerSecond);
+            }
+            while (sceneBuilt);
+        }
+
+        // Unity's event system logs a handler's exception and the game goes on; so does the start.
+        static void Send(Action handler)
+        {
+            try { handler(); }
+            catch (Exception e) { Console.Error.WriteLine(e); }
+        }
 
         /// <summary>
         /// Runs one command line and returns what it prints.
@@ -46,7 +66,7 @@ namespace Example
             switch (a[0].ToLowerInvariant())
             {
                 case "run":
-                    Host.Run(F(a[1]), FramesPerSecond);
+                    for (int n = (int)Math.Round(F(a[1]) * FramesPerSecond); n > 0 && !Host.QuitRequested; n--) Frame();
                     return "";
                 case "press":
                     HostInput.SetKey(Key(a[1]), true); Frame();
@@ -125,7 +145,7 @@ namespace Example
             Button b = Live<Button>().FirstOrDefault(x => x.gameObject.name == name);
             if (b == null) return "no button on screen: " + name;
             if (!b.interactable) return "button is disabled: " + name;
-            b.onClick.Invoke();
+            Send(b.onClick.Invoke);
             Frame();
             return "";
         }
@@ -171,7 +191,7 @@ namespace Example
             if (go.GetComponent<IPointerClickHandler>() == null && inner != null)
             {
                 if (!inner.interactable) return "button is disabled";
-                inner.onClick.Invoke();
+                Send(inner.onClick.Invoke);
                 Frame();
                 return "";
             }
@@ -179,7 +199,7 @@ namespace Example
             int clicks = how == "double" ? 2 : 1;
             for (int c = 1; c <= clicks; c++)
             {
-                foreach (var h in go.GetComponents<IPointerClickHandler>()) h.OnPointerClick(Pointer(button, c));
+                foreach (var h in go.GetComponents<IPointerClickHandler>()) Send(() => h.OnPointerClick(Pointer(button, c)));
                 Frame();
             }
             return "";
@@ -202,11 +222,11 @@ namespace Example
                 dst = to[j];
             }
             var data = Pointer(PointerEventData.InputButton.Left, 0, src);
-            foreach (var h in src.GetComponents<IBeginDragHandler>()) h.OnBeginDrag(data);
-            foreach (var h in src.GetComponents<IDragHandler>()) h.OnDrag(data);
+            foreach (var h in src.GetComponents<IBeginDragHandler>()) Send(() => h.OnBeginDrag(data));
+            foreach (var h in src.GetComponents<IDragHandler>()) Send(() => h.OnDrag(data));
             if (dst != null)
-                foreach (var h in dst.GetComponents<IDropHandler>()) h.OnDrop(data);
-            foreach (var h in src.GetComponents<IEndDragHandler>()) h.OnEndDrag(data);
+                foreach (var h in dst.GetComponents<IDropHandler>()) Send(() => h.OnDrop(data));
+            foreach (var h in src.GetComponents<IEndDragHandler>()) Send(() => h.OnEndDrag(data));
             Frame();
             return "";
         }

@@ -10,19 +10,22 @@ namespace Example
     // The player stands at (0,0,0) facing +z, the camera 4 m behind him; `mouse X 0` turns the
     // camera by X * 0.15 degrees (600 = a quarter turn right). A ring around the spawn is reached
     // by turning only (hits wait 0.7 s after the start): E uses what the view centre points at
-    // within 2.8 m, a left click hits what it points at within about 1.5 m.
-    //   Chest    (0, 0.6, 2.2)     ahead          E
-    //   Merchant (-1.6, 1, 1.6)    mouse -300 0   E; sells Wood, Stone, walls, food, gear, bow, arrows
-    //   Door     (1.6, 1.1, 1.6)   mouse 300 0    E; its DoorHandle moves when it swings
-    //   Tree     (1.7, 1.5, 0)     mouse 600 0    needs the Axe, drops Wood (60 HP)
-    //   Rock     (-1.7, 0.8, 0)    mouse -600 0   needs the Pickaxe, drops Stone
-    //   WildNPC  (1.1, 0.9, -1.1)  mouse 900 0    20 HP
-    //   Soldier  (-1.1, 0.9, -1.1) mouse -900 0   enemy, 30 HP
+    // within 2.8 m, a left click hits what it points at within about 1.5 m, the bow shoots at it.
+    // The view line runs over the player from the camera behind him, so what stands opposite a
+    // target must stay under it: nothing stands opposite the 3 m tree (mouse -600 0 is empty), and
+    // the others are at most 2 m tall.
+    //   Chest    (0, 0.7, 2.2)       ahead          E
+    //   Merchant (-1.6, 0.9, 1.6)    mouse -300 0   E; sells Wood, Stone, walls, food, gear, bow, arrows
+    //   Door     (1.6, 1, 1.6)       mouse 300 0    E; its DoorHandle moves when it swings
+    //   Tree     (1.8, 1.5, 0)       mouse 600 0    needs the Axe, drops Wood (60 HP)
+    //   Rock     (-1.76, 0.8, 0.73)  mouse -450 0   needs the Pickaxe, drops Stone
+    //   WildNPC  (1.1, 0.9, -1.1)    mouse 900 0    20 HP
+    //   Soldier  (-1.1, 0.9, -1.1)   mouse -900 0   enemy, 30 HP
     // Behind, 2.8 to 3.2 m: a CoinBag (50 coins), an Apple and an Axe; `hold S`, `run 0.4`,
     // `release S`, `run 1` brings them flying in, then `hold W`, `run 0.4`, `release W` walks back.
-    // Swim water from z -9 to -13 (mouse 1200 0, hold W, run 2.2). A GainScript at (-3, 0, 4)
-    // throws up an Apple or Wood at sunset (21:00, a minute into a new game) and sunrise; the
-    // HUD's SleepButton sleeps to the next morning.
+    // Swim water from z -9 to -13 (mouse 1200 0, hold W, run 2.2). A GainScript at (-5, 0, 6), out
+    // of the spawn's pickup reach, throws up an Apple or Wood at sunset (21:00, a minute into a new
+    // game) and sunrise; the HUD's SleepButton sleeps to the next morning.
     public static partial class Scenes
     {
         const int GroundLayer = 8, InteractLayer = 9, HitLayer = 10, PlaceLayer = 11, PlayerLayer = 12, ItemLayer = 13;
@@ -191,14 +194,14 @@ namespace Example
             gm.MainCamera_TPS = camGo;
 
             // Interactables.
-            GameObject chest = Block("Chest", new Vector3(0f, 0.6f, 2.2f), new Vector3(1f, 1.2f, 1f), InteractLayer, "Interactable");
+            GameObject chest = Block("Chest", new Vector3(0f, 0.7f, 2.2f), new Vector3(1f, 1.4f, 1f), InteractLayer, "Interactable");
             chest.AddComponent<ChestStorage>().audioSource = chest.AddComponent<AudioSource>();
-            GameObject merchant = Block("Merchant", new Vector3(-1.6f, 1f, 1.6f), new Vector3(0.8f, 2f, 0.8f), InteractLayer, "Interactable");
+            GameObject merchant = Block("Merchant", new Vector3(-1.6f, 0.9f, 1.6f), new Vector3(0.8f, 1.8f, 0.8f), InteractLayer, "Interactable");
             var npc = merchant.AddComponent<MerchantNPC>();
             npc.audioSource = merchant.AddComponent<AudioSource>();
             npc.stockItems = new[] { ItemType.Wood, ItemType.Stone, ItemType.WoodWall, ItemType.Apple, ItemType.Arrow, ItemType.Axe, ItemType.Pickaxe, ItemType.Sword,
                 ItemType.Shield, ItemType.Helmet, ItemType.ChestArmor, ItemType.Bow };
-            GameObject doorGo = Block("Door", new Vector3(1.6f, 1.1f, 1.6f), new Vector3(1.2f, 2.2f, 0.2f), InteractLayer, "Interactable");
+            GameObject doorGo = Block("Door", new Vector3(1.6f, 1f, 1.6f), new Vector3(1.2f, 2f, 0.2f), InteractLayer, "Interactable");
             var door = doorGo.AddComponent<DoorScript>();
             door.MainCollider = doorGo.GetComponent<BoxCollider>();
             // A trigger copy stays aimable while the solid collider is off.
@@ -206,12 +209,12 @@ namespace Example
             door.obstacle = doorGo.AddComponent<NavMeshObstacle>();
             door.audioSource = doorGo.AddComponent<AudioSource>();
             // The handle's place shows the door's swing on the screen print.
-            Block("DoorHandle", new Vector3(2.1f, 1.1f, 1.5f), new Vector3(0.1f, 0.1f, 0.1f), 0, "Untagged", doorGo.transform)
+            Block("DoorHandle", new Vector3(2.1f, 1f, 1.5f), new Vector3(0.1f, 0.1f, 0.1f), 0, "Untagged", doorGo.transform)
                 .GetComponent<Collider>().enabled = false;
 
             // Hittables.
-            Node("Tree", new Vector3(1.7f, 1.5f, 0f), new Vector3(0.8f, 3f, 0.8f), ResourceNodeType.Tree, ItemType.Axe, ItemType.Wood, items);
-            Node("Rock", new Vector3(-1.7f, 0.8f, 0f), new Vector3(0.8f, 1.6f, 0.8f), ResourceNodeType.Rock, ItemType.Pickaxe, ItemType.Stone, items);
+            Node("Tree", new Vector3(1.8f, 1.5f, 0f), new Vector3(0.6f, 3f, 0.6f), ResourceNodeType.Tree, ItemType.Axe, ItemType.Wood, items);
+            Node("Rock", new Vector3(-1.76f, 0.8f, 0.73f), new Vector3(0.8f, 1.6f, 0.8f), ResourceNodeType.Rock, ItemType.Pickaxe, ItemType.Stone, items);
             Block("WildNPC", new Vector3(1.1f, 0.9f, -1.1f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<WildNPC>().maxHealth = 20f;
             var soldier = Block("Soldier", new Vector3(-1.1f, 0.9f, -1.1f), new Vector3(0.6f, 1.8f, 0.6f), HitLayer).AddComponent<SoldierController>();
             soldier.isEnemy = true;
@@ -226,7 +229,7 @@ namespace Example
             water.GetComponent<Collider>().isTrigger = true;
 
             var gain = Obj("GainSpot").AddComponent<GainScript>();
-            gain.transform.position = new Vector3(-3f, 0f, 4f);
+            gain.transform.position = new Vector3(-5f, 0f, 6f);
             gain.prefabs = new List<GameObject> { items[ItemType.Apple].worldPrefab, items[ItemType.Wood].worldPrefab };
 
             // Day and night.

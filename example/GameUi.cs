@@ -110,10 +110,10 @@ namespace Example
             Label("SettingsText", m.SettingsPanel.transform, "Settings");
             Btn("SettingsBackButton", m.SettingsPanel.transform, m.OnOptions);
 
+            // Nothing in the scripts brings a dead player back, so Game Over offers a new start or the menu.
             m.GameOverPanel = Ui("GameOverPanel", c, false);
             Transform g = m.GameOverPanel.transform;
             Label("GameOverText", g, "Game Over");
-            Btn("GameOverContinueButton", g, m.OnClick_Continue);
             Btn("GameOverRestartButton", g, m.OnClick_Restart);
             Btn("GameOverQuitButton", g, m.OnClick_Quit);
 

@@ -47,7 +47,10 @@ namespace Tests
             Assert.Equal(G, Scene);
             Assert.False(File.Exists(Path.Combine(SaveFolder, "bcss_save.json")));
             Assert.Equal(0, St.Coins);
-            Boot("MainMenu");
+            // The print right after a scene change shows the scene started.
+            string s = Do("press Escape", "button QuitButton", "screen");
+            Assert.Contains("panels: MainPanel\n", s.Replace("\r", ""));
+            Assert.DoesNotContain("[ContinueButton]", s);
             Do("button QuitButton");
             Assert.True(Host.QuitRequested);
         }
@@ -85,6 +88,9 @@ namespace Tests
             Assert.True(P.y > 0.5f);
             Do("run 1", "button BuildButton");
             Assert.True(BuildingSystem.Instance.IsBuildModeOpen);
+            // Placing with nothing chosen throws in the listener; the click logs it and play goes on.
+            Assert.Equal("", Do("button PlaceButton"));
+            Assert.True(BuildingSystem.Instance.IsBuildModeOpen);
         }
 
         // Job 4: the camera turns with the mouse, follows the player and shakes when hurt.
@@ -121,6 +127,7 @@ namespace Tests
             St.CurrentHealth = 1;
             Do("run 3.5");
             Assert.Contains("GameOverText: Game Over", Screen());
+            Assert.Contains("[GameOverRestartButton] [GameOverQuitButton] \n", Screen().Replace("\r", ""));
             Do("button GameOverRestartButton");
             Assert.Equal(100f, St.CurrentHealth);
             Assert.DoesNotContain("GameOverPanel", Screen());

@@ -21,14 +21,16 @@ namespace Tests
 
         static Vector3 At(string name) => GameObject.Find(name).transform.position;
 
-        [Fact] // 13 Ranged: a shot uses one arrow and kills the WildNPC; "No ammo!" without arrows
+        [Fact] // 13 Ranged: a shot uses one arrow and kills the WildNPC, one from the spawn hurts the Soldier; "No ammo!" without arrows
         public void Ranged()
         {
-            Start("mouse -300 0", "press E", "slot merchant 11", "slot merchant 4", "press Escape", "mouse 1200 0", "press 3",
+            Start("mouse -300 0", "press E", "slot merchant 11", "slot merchant 4", "slot merchant 4", "press Escape", "mouse 1200 0", "press 3",
                 "mousedown", "run 0.5", "mouseup", "run 0.5");
-            Assert.Equal(0, N(ItemType.Arrow));
+            Assert.Equal(1, N(ItemType.Arrow));
             Assert.Contains("EnemyNameText: WildNPC", Screen());
             Assert.Null(GameObject.Find("WildNPC"));
+            Do("mouse -1800 0", "run 1", "mousedown", "run 0.5", "mouseup", "run 0.5");
+            Assert.Contains("EnemyHealthFill: 0.33", Screen());
             string s = Do("run 1", "mousedown", "run 0.2", "screen");
             Assert.Contains("WarningText: No ammo!", s);
         }
@@ -101,7 +103,7 @@ namespace Tests
             Assert.Equal(49, Coins);
         }
 
-        [Fact] // 18 Door: E opens and closes it, at most once a second
+        [Fact] // 18 Door: E opens and closes it, at most once a second; shut, it stops the player again
         public void Door()
         {
             Boot(G);
@@ -116,6 +118,8 @@ namespace Tests
             Do("run 1", "press E");
             Assert.False(d.isOpened);
             Assert.True(Vector3.Distance(At("DoorHandle"), closed) < 0.01f);
+            Do("hold W", "run 0.8", "release W");
+            Assert.True(At("Player").z < 1.3f);
         }
 
         [Fact] // 19 Day and night: at sunset the clock, sky and lamp turn to night; Sleep skips to the next morning
@@ -141,7 +145,7 @@ namespace Tests
             Do("run 0.2");
             GameObject g = Host.Objects.Single(o => o.name.EndsWith("(Clone)") && o.GetComponent<DroppedItem>() != null);
             Assert.True(g.transform.position.y > 1.1f);
-            Assert.Equal(-3f, g.transform.position.x, 0.5f);
+            Assert.Equal(-5f, g.transform.position.x, 0.5f);
             Assert.StartsWith(g.GetComponent<DroppedItem>().itemType + "(", g.name);
             Do("run 3");
             Assert.Equal(0.2f, g.transform.position.y, 0.05f);
@@ -180,7 +184,7 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        [Fact] // 22 Prompts and notices: the interact prompt faces the chest only; warning and pickup text hide after 2 s
+        [Fact] // 22 Prompts and notices: the interact prompt faces the chest only; the tree and rock warn; warning and pickup text hide after 2 s
         public void Prompts()
         {
             Boot(G);
@@ -189,7 +193,8 @@ namespace Tests
             string s = Do("run 0.5", "click", "run 0.5", "screen");
             Assert.Contains("WarningText: For This Axe is required!", s);
             Assert.DoesNotContain("WarningPanel", Do("run 2", "screen"));
-            Do("mouse -600 0", "hold S", "run 0.4", "release S", "run 1");
+            Assert.Contains("WarningText: For This Pickaxe is required!", Do("mouse -1050 0", "click", "run 0.5", "screen"));
+            Do("mouse 450 0", "run 2", "hold S", "run 0.4", "release S", "run 1");
             Assert.Contains("PickupPanel", Screen());
             Assert.DoesNotContain("PickupPanel", Do("run 2.1", "screen"));
         }

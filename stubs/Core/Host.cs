@@ -77,12 +77,6 @@ namespace UnityEngine
             InputState.Reset();
         }
 
-        public static void Run(float seconds, float fps = 30f)
-        {
-            int n = (int)Math.Round(seconds * fps);
-            for (int i = 0; i < n && !QuitRequested; i++) Frame(1f / fps);
-        }
-
         public static void Frame(float dt)
         {
             Time.deltaTime = dt * Time.timeScale;
