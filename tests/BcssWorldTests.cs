@@ -194,7 +194,7 @@ namespace Tests
             Assert.Contains("WarningText: For This Axe is required!", s);
             Assert.DoesNotContain("WarningPanel", Do("run 2", "screen"));
             Assert.Contains("WarningText: For This Pickaxe is required!", Do("mouse -1050 0", "click", "run 0.5", "screen"));
-            Do("mouse 450 0", "run 2", "hold S", "run 0.4", "release S", "run 1");
+            Do("mouse 450 0", "hold S", "run 0.4", "release S", "run 1");
             Assert.Contains("PickupPanel", Screen());
             Assert.DoesNotContain("PickupPanel", Do("run 2.1", "screen"));
         }
