@@ -312,7 +312,9 @@ namespace Example
             sb.AppendLine();
             foreach (Animator an in Live<Animator>())
                 if (an.runtimeAnimatorController != null)
-                    sb.AppendLine($"animator {an.gameObject.name}: {an.runtimeAnimatorController.name} Speed {an.GetFloat("Speed").ToString("0.00", Inv)} Grounded {an.GetBool("Grounded")}");
+                    sb.AppendLine($"animator {an.gameObject.name}: {an.runtimeAnimatorController.name} Speed {an.GetFloat("Speed").ToString("0.00", Inv)} Grounded {an.GetBool("Grounded")}" +
+                        // The held poses a screenshot shows: the raised shield and the drawn bow.
+                        (an.GetBool("Defend") ? " Defend" : "") + (an.GetBool("Aim") ? " Aim" : ""));
             Camera cam = Camera.main;
             if (cam != null)
             {

@@ -91,6 +91,14 @@ namespace Tests
             // Placing with nothing chosen throws in the listener; the click logs it and play goes on.
             Assert.Equal("", Do("button PlaceButton"));
             Assert.True(BuildingSystem.Instance.IsBuildModeOpen);
+            // A placed wall, hovered and deleted with the touch button, gives the rotate button back.
+            Inv.AddItem(ItemType.WoodWall);
+            int wall = Inv.slots.FindIndex(s => s?.itemType == ItemType.WoodWall);
+            Do("button InventoryButton", $"slot inventory {wall}", "run 0.2", "button PlaceButton", "mouse 0 60", "run 0.2");
+            Assert.Contains("[DeleteButton]", Screen());
+            Do("button DeleteButton", "run 0.2");
+            Assert.Contains("[RotateButton]", Screen());
+            Assert.DoesNotContain("[DeleteButton]", Screen());
         }
 
         // Job 4: the camera turns with the mouse, follows the player and shakes when hurt.
@@ -128,6 +136,10 @@ namespace Tests
             Do("run 3.5");
             Assert.Contains("GameOverText: Game Over", Screen());
             Assert.Contains("[GameOverRestartButton] [GameOverQuitButton] \n", Screen().Replace("\r", ""));
+            // Escape neither pauses nor resumes behind the game-over screen.
+            Do("press Escape", "press Escape");
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("cursor: visible", Screen());
             Do("button GameOverRestartButton");
             Assert.Equal(100f, St.CurrentHealth);
             Assert.DoesNotContain("GameOverPanel", Screen());
@@ -135,6 +147,7 @@ namespace Tests
             St.CurrentThirst = 0;
             Do("run 3.5", "button GameOverQuitButton");
             Assert.Equal("MainMenu", Scene);
+            Assert.Equal(1f, Time.timeScale);
         }
 
         // Job 6: swim water refills thirst and switches to swimming; leaving switches back.
@@ -175,7 +188,11 @@ namespace Tests
             Do("button Tab_Crafting");
             Assert.Contains("CraftingPanel", Screen());
             Assert.DoesNotContain("InventoryPanel", Screen());
-            Do("button Tab_Inventory", "drag inventory 0 inventory 5");
+            // Dropped back on its own slot, the stack stays where it is.
+            Do("button Tab_Inventory", "drag inventory 0 inventory 0");
+            Assert.Equal(5, Inv.slots[0].amount);
+            Assert.Contains("InventoryPanel", Screen());
+            Do("drag inventory 0 inventory 5");
             Assert.Null(Inv.slots[0]);
             Assert.Equal(5, Inv.slots[5].amount);
             Do("drag inventory 1 inventory 5");

@@ -99,6 +99,21 @@ namespace Tests
             Assert.Equal(50, St.Coins);
             Assert.Equal(64, Amt(0));
             Assert.DoesNotContain(Inv.slots, s => s.itemType == ItemType.Axe || s.itemType == ItemType.Apple);
+            // What did not fit stays in the world and comes in once there is room.
+            Assert.Equal(2, Host.Objects.Count(g => (g.name == "Axe" || g.name == "Apple") && g.activeInHierarchy));
+            Inv.slots[1] = Inv.slots[2] = null;
+            Do("run 2");
+            Assert.Contains(Inv.slots, s => s?.itemType == ItemType.Axe);
+            Assert.Contains(Inv.slots, s => s?.itemType == ItemType.Apple);
+            // Of a stack that only partly fits, the rest stays in the world.
+            GameObject wood = GameManager.Instance.itemDatabase.GetItem(ItemType.Wood).worldPrefab;
+            var drop = Object.Instantiate(wood, PlayerController.Instance.transform.position + Vector3.up, Quaternion.identity).GetComponent<DroppedItem>();
+            drop.amount = 10;
+            drop.Initialize(ItemType.Wood);
+            Inv.slots[0].amount = 60;
+            Do("run 2");
+            Assert.Equal(64, Amt(0));
+            Assert.Equal(6, drop.amount);
         }
 
         // Armour: 10 damage at 30% gives 7, a minimum of 1, pieces add up and wear; a raised shield takes all and wears.
@@ -129,6 +144,16 @@ namespace Tests
             Do("mouseup right");
             St.TakeDamage(50);
             Assert.Equal(68f, St.CurrentHealth, 3);
+            // Taking the raised shield off, or opening build mode, lowers the block pose.
+            Animator an = PlayerController.Instance.animator;
+            Do("mousedown right", "run 0.1");
+            Assert.True(an.GetBool("Defend"));
+            Do("press 3", "run 0.1");
+            Assert.False(an.GetBool("Defend"));
+            Do("press 3", "run 0.1");
+            Assert.True(an.GetBool("Defend"));
+            Do("press B", "run 0.1");
+            Assert.False(an.GetBool("Defend"));
         }
 
         // Thirst at zero costs ThirstDamageRate a second of game time, less worn armour; a paused game costs nothing.

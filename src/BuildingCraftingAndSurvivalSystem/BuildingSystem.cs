@@ -496,6 +496,9 @@ namespace BuildingCraftingAndSurvivalSystem
             // stay outside it, but two same-named objects closer than 0.5 m would both be removed.
             PlacedObjects.RemoveAll(d => d.prefabName == pn && Vector3.Distance(d.position, pos) < 0.5f);
 
+            // Destroy takes effect at the end of the frame, so the object is hidden now and this
+            // frame's hover check (after a mobile button click) cannot pick it up again.
+            _hoveredPlaceable.gameObject.SetActive(false);
             Destroy(_hoveredPlaceable.gameObject);
             _hoveredPlaceable = null;
             // Cleared directly without restoring materials, since the object is being destroyed.
@@ -504,6 +507,13 @@ namespace BuildingCraftingAndSurvivalSystem
 
             if (DeleteHintText != null)
                 DeleteHintText.gameObject.SetActive(false);
+            // The hover is cleared here, so the next hover check sees no change and would leave the
+            // mobile delete button up; the rotate button comes back in its place now.
+            if (GameManager.Instance.controllerType != ControllerType.PC)
+            {
+                if (DeleteHintButtonMobile != null) DeleteHintButtonMobile.gameObject.SetActive(false);
+                if (BuildRotateButtonMobile != null) BuildRotateButtonMobile.SetActive(true);
+            }
 
             AudioManager.Instance?.PlayBuildPlace();
             // Saved right away so the deletion survives even if the game closes before the next

@@ -185,7 +185,7 @@ namespace BuildingCraftingAndSurvivalSystem
 
                     isDark = true;
 
-                    if (UnityEngine.Random.Range(0, 100) <= posibilityForAtNight)
+                    if (UnityEngine.Random.Range(0, 100) < posibilityForAtNight)
                         fog.Play();
                     else
                         fog.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);

@@ -99,7 +99,9 @@ namespace BuildingCraftingAndSurvivalSystem
 
                 return;
             }
-            // AddItem returning false means the inventory did not take the item.
+            // AddItem returning false means the inventory did not take all of the item; what it
+            // took is counted so that only the rest stays here.
+            int held = InventorySystem.Instance.GetItemCount(itemType);
             if (InventorySystem.Instance.AddItem(itemType, amount))
             {
                 UIManager.Instance?.ShowPickupText(itemType.ToString(), amount);
@@ -110,7 +112,12 @@ namespace BuildingCraftingAndSurvivalSystem
             {
                 UIManager.Instance?.ShowPickupText("Inventory Full", 0);
                 _movingToPlayer = false;  // give up
-                GameObject.Destroy(gameObject);
+                // The rest drops back into the world and can be picked up again a second later.
+                amount -= InventorySystem.Instance.GetItemCount(itemType) - held;
+                collider.enabled = true;
+                if (_rb != null) { _rb.isKinematic = false; _rb.useGravity = true; }
+                _canPickUp = false;
+                Invoke("EnablePickup", 1f);
             }
         }
     }

@@ -399,9 +399,11 @@ namespace BuildingCraftingAndSurvivalSystem
             if (dstSlot == null)
             {
                 int added = Mathf.Min(amount, maxStack);
-                // The new slot gets no durability values, unlike AddItem, even for equippable
-                // types.
+                // As in AddItem, a new equippable item starts at full durability.
                 slots[dstIndex] = new InventorySlot(type, added);
+                ItemData data = GameManager.Instance?.itemDatabase?.GetItem(type);
+                if (data != null && data.isEquippable && data.maxDurability > 0)
+                    slots[dstIndex].maxDurability = slots[dstIndex].durability = data.maxDurability;
                 OnInventoryChanged?.Invoke();
                 return amount - added;
             }

@@ -128,7 +128,11 @@ namespace BuildingCraftingAndSurvivalSystem
             Move();
 
             if (BuildingSystem.Instance != null && BuildingSystem.Instance.IsBuildModeOpen)
+            {
+                // Lowers a shield that was raised when build mode opened.
+                HandleBlockInput(false);
                 return;
+            }
 
             if (GameManager.Instance.controllerType == ControllerType.PC)
             {
@@ -393,9 +397,11 @@ namespace BuildingCraftingAndSurvivalSystem
             // reads the input directly, so movement and jumping are still locked while the block
             // key is held.
             if (animator == null) return;
-            if (BuildingSystem.Instance != null && BuildingSystem.Instance.IsBuildModeOpen) return;
+            // In build mode or without a shield the block pose is lowered, so a shield raised
+            // before either cannot stay up.
+            if (BuildingSystem.Instance != null && BuildingSystem.Instance.IsBuildModeOpen) isBlocking = false;
             if (PlayerEquipment.Instance == null ||
-                PlayerEquipment.Instance.equippedLeftHandType != ItemType.Shield) return;
+                PlayerEquipment.Instance.equippedLeftHandType != ItemType.Shield) isBlocking = false;
 
             animator.SetBool(_idDefend, isBlocking);
         }

@@ -100,7 +100,8 @@ namespace BuildingCraftingAndSurvivalSystem
         public void Release()
         {
             if (!_isCharging) return;
-            _isCharging = false;            
+            // Ends the charge and the aim pose first, so every early exit below leaves the pose too.
+            CancelCharge();
             if (itemData == null) return;
 
             if (_selectedAmmoType == null) return;
@@ -110,7 +111,7 @@ namespace BuildingCraftingAndSurvivalSystem
             if (ammoData == null) return;
             float dmg = itemData.attackDamage;
             GameObject prefab = ammoData.worldPrefab != null ? ammoData.worldPrefab : projectilePrefab;
-            // Early exits above this leave the aim bool set; this one clears it before returning.
+            // The aim bool is already cleared above; this exit clears it again before returning.
             if (prefab == null) { UIManager.Instance?.ShowWarning("No projectile prefab!"); int pH = AimParamHash; if (pH != 0) PlayerAnimator?.SetBool(pH, false); return; }
 
             var spawnT = projectileSpawnPoint;            

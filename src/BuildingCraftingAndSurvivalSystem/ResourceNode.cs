@@ -32,10 +32,13 @@ public class ResourceNode : MonoBehaviour
     public GameObject debrisPrefab;
 
     private bool _depleted = false;
+    // Where the node rests; every shake starts and ends here, even one that starts mid-shake.
+    private Vector3 _restLocalPos;
 
     void Awake()
     {
         currentHealth = maxHealth;
+        _restLocalPos = transform.localPosition;
     }
 
     void Start()
@@ -149,7 +152,7 @@ public class ResourceNode : MonoBehaviour
 
     IEnumerator ShakeObject(float duration, float magnitude)
     {
-        Vector3 originalLocalPos = transform.localPosition;
+        Vector3 originalLocalPos = _restLocalPos;
         float elapsed = 0f;
 
         while (elapsed < duration)

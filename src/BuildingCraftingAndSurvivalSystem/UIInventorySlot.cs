@@ -87,10 +87,9 @@ namespace BuildingCraftingAndSurvivalSystem
             }
             else if (dst.itemType == _pickupType)
             {
-                // If the slot is already at or above max, free is 0 or less and put is 0 or
-                // negative.
+                // If the slot is already at or above max, free is 0 or less and nothing is put.
                 int free = max - dst.amount;
-                int put  = Mathf.Min(_pickupAmount, free);
+                int put  = Mathf.Max(0, Mathf.Min(_pickupAmount, free));
                 dst.amount += put;
                 _pickupAmount -= put;
             }
@@ -282,7 +281,8 @@ namespace BuildingCraftingAndSurvivalSystem
             // Двойной клик по предмету при открытом сундуке — перемещаем
             if (isDoubleClick && UIManager.Instance != null && UIManager.Instance.IsChestOpen)
             {
-                InventorySlot slot = InventorySystem.Instance?.slots[_slotIndex];
+                // A legacy slot (index -1) holds no inventory slot, so it moves nothing.
+                InventorySlot slot = _slotIndex >= 0 ? InventorySystem.Instance?.slots[_slotIndex] : null;
                 if (slot != null)
                 {
                     // Если переносимый слот надет — снимаем экипировку, чтобы не оставлять призрак в EquippedIndicator
@@ -458,9 +458,10 @@ namespace BuildingCraftingAndSurvivalSystem
                 return;
             }
 
-            // Dropping a slot onto itself is ignored; OnEndDrag then drops the amount to the world
-            // unless another handler set _dropHandled.
-            if (_dragSource == null || _dragSource == this) return;
+            // Dropping a slot onto itself moves nothing, and is marked handled so OnEndDrag does not
+            // drop the amount to the world.
+            if (_dragSource == this) { _dropHandled = true; return; }
+            if (_dragSource == null) return;
             if (_dragSource._slotIndex < 0 || _slotIndex < 0) return; // игнорируем chest/equipment слоты
 
             // При Ctrl-drag передаём частичный amount дальше, чтобы не дублировать предметы.
@@ -491,8 +492,12 @@ namespace BuildingCraftingAndSurvivalSystem
             else if (invSlot.itemType == chestSlot.itemType)
             {
                 // Тот же type — стакаем
-                invSlot.amount += chestSlot.amount;
-                chest.slots[chestIdx] = null;
+                // Up to maxStack; what does not fit stays in the chest.
+                int moved = Mathf.Min(chestSlot.amount, InventorySystem.GetMaxStack(chestSlot.itemType) - invSlot.amount);
+                if (moved <= 0) return;
+                invSlot.amount += moved;
+                chestSlot.amount -= moved;
+                if (chestSlot.amount <= 0) chest.slots[chestIdx] = null;
             }
             else
             {

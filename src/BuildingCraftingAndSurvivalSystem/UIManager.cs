@@ -211,6 +211,10 @@ namespace BuildingCraftingAndSurvivalSystem
 
         void Update()
         {
+            // The game-over screen stays frozen: no key may pause, resume or open a panel behind
+            // it, which would set time going and lock the cursor again.
+            if (GameOverPanel != null && GameOverPanel.activeSelf) return;
+
             // ----------------------------------------------------------------
             // Panel hotkeys
             // ----------------------------------------------------------------
@@ -466,7 +470,9 @@ namespace BuildingCraftingAndSurvivalSystem
             if (_chestOpen)
             {
                 // The chest is told to close and its handlers are removed before the reference is
-                // cleared. Otherwise the handlers would keep firing with no chest shown.
+                // cleared. Otherwise the handlers would keep firing with no chest shown. A chest
+                // drag in progress ends too, as in CloseChestPanel.
+                UIChestSlot.ClearDragState();
                 _openChest?.CloseChest();
                 if (_openChest != null) _openChest.OnChestChanged -= RefreshChestUI;
                 InventorySystem.Instance.OnInventoryChanged -= RefreshChestPlayerInventory;
@@ -773,7 +779,13 @@ namespace BuildingCraftingAndSurvivalSystem
             SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
         }
 
-        public void OnClick_Quit() => SceneManager.LoadScene(0);
+        public void OnClick_Quit()
+        {
+            // As in OnClick_Restart: the main menu must not start with the pause's or game-over's
+            // frozen time.
+            Time.timeScale = 1f;
+            SceneManager.LoadScene(0);
+        }
 
         public void OnClick_ManualSave()
         {

@@ -159,9 +159,9 @@ namespace Evmenia.Character
             GUI.EndGroup();
 
             float turnY = Screen.height - 58;
-            if (GUI.Button(new Rect(Screen.width * 0.5f - 51, turnY, 36, 32), "<", buttonStyle))
+            if (GUI.Button(new Rect(Screen.width * 0.5f - 51, turnY, 36, 32), "<", buttonStyle) && gameCamera != null)
                 gameCamera.RotateCreator(-18f);
-            if (GUI.Button(new Rect(Screen.width * 0.5f + 15, turnY, 36, 32), ">", buttonStyle))
+            if (GUI.Button(new Rect(Screen.width * 0.5f + 15, turnY, 36, 32), ">", buttonStyle) && gameCamera != null)
                 gameCamera.RotateCreator(18f);
         }
 
@@ -245,7 +245,8 @@ namespace Evmenia.Character
                 eyeCloseup = !eyeCloseup;
                 // Switches between the eye closeup and the full face view. Changing step resets it
                 // to the face view.
-                gameCamera.SetCreatorFocus(eyeCloseup ? ThirdPersonCamera.CreatorFocus.Eye : ThirdPersonCamera.CreatorFocus.Face);
+                if (gameCamera != null)
+                    gameCamera.SetCreatorFocus(eyeCloseup ? ThirdPersonCamera.CreatorFocus.Eye : ThirdPersonCamera.CreatorFocus.Face);
             }
             y += 44f;
             DrawSlider(width, ref y, "Oci", human.eyeSize, 0, 1, string.Empty, value => human.eyeSize = value);
