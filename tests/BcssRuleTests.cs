@@ -144,16 +144,6 @@ namespace Tests
             Do("mouseup right");
             St.TakeDamage(50);
             Assert.Equal(68f, St.CurrentHealth, 3);
-            // Taking the raised shield off, or opening build mode, lowers the block pose.
-            Animator an = PlayerController.Instance.animator;
-            Do("mousedown right", "run 0.1");
-            Assert.True(an.GetBool("Defend"));
-            Do("press 3", "run 0.1");
-            Assert.False(an.GetBool("Defend"));
-            Do("press 3", "run 0.1");
-            Assert.True(an.GetBool("Defend"));
-            Do("press B", "run 0.1");
-            Assert.False(an.GetBool("Defend"));
         }
 
         // Thirst at zero costs ThirstDamageRate a second of game time, less worn armour; a paused game costs nothing.

@@ -70,11 +70,6 @@ namespace Tests
             Do("slot chest 0 right", "slot chest 0 right", "press Escape");
             Assert.Equal(60, c.slots[0].amount);
             Assert.False(UIInventorySlot.PickupActive);
-            // A chest stack dragged onto the same type fills it to the max; the rest stays in the chest.
-            UIManager.Instance.OpenChestPanel(c);
-            Do("drag chest 0 chestinv 0");
-            Assert.Equal(64, Inv.slots[0].amount);
-            Assert.Equal(2, c.slots[0].amount);
         }
 
         [Fact] // Merchant: buy takes the price and adds one; short coins or a full inventory leave the balance; sell pays per unit

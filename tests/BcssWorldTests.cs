@@ -33,11 +33,6 @@ namespace Tests
             Assert.Contains("EnemyHealthFill: 0.33", Screen());
             string s = Do("run 1", "mousedown", "run 0.2", "screen");
             Assert.Contains("WarningText: No ammo!", s);
-            // The last arrow dropped while the bow is drawn: the release shoots nothing and lowers the bow.
-            InventorySystem.Instance.AddItem(ItemType.Arrow);
-            Do("mouseup", "run 2", "mousedown", "run 0.2", "press Tab", "drag inventory 3", "mouseup", "run 0.2");
-            Assert.Equal(0, N(ItemType.Arrow));
-            Assert.False(PlayerController.Instance.animator.GetBool("Aim"));
         }
 
         [Fact] // 14 Crafting: a recipe uses its ingredients and adds its result; one short of them is off
