@@ -111,8 +111,7 @@ namespace BuildingCraftingAndSurvivalSystem
             if (ammoData == null) return;
             float dmg = itemData.attackDamage;
             GameObject prefab = ammoData.worldPrefab != null ? ammoData.worldPrefab : projectilePrefab;
-            // The aim bool is already cleared above; this exit clears it again before returning.
-            if (prefab == null) { UIManager.Instance?.ShowWarning("No projectile prefab!"); int pH = AimParamHash; if (pH != 0) PlayerAnimator?.SetBool(pH, false); return; }
+            if (prefab == null) { UIManager.Instance?.ShowWarning("No projectile prefab!"); return; }
 
             var spawnT = projectileSpawnPoint;            
             if (spawnT == null)
@@ -146,8 +145,6 @@ namespace BuildingCraftingAndSurvivalSystem
                 entity.Launch(dir, projectileSpeed);
             }
             AudioManager.Instance?.PlayWeaponSwing();
-            int aimParam = AimParamHash;
-            if (aimParam != 0) PlayerAnimator?.SetBool(aimParam, false);
         }
 
         public void CancelCharge()
