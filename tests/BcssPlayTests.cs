@@ -25,7 +25,7 @@ namespace Tests
             for (int i = 0; i < n; i++) Do("click", "run 1");
         }
 
-        // Job 1: Continue only with a save; Options swaps panels; New Game deletes the save; Quit.
+        // Continue only with a save; Options swaps panels; New Game deletes the save; Quit.
         [Fact]
         public void MainMenu()
         {
@@ -55,7 +55,7 @@ namespace Tests
             Assert.True(Host.QuitRequested);
         }
 
-        // Job 2: jump and land, walk and sprint relative to the camera, cursor locked.
+        // Jump and land, walk and sprint relative to the camera, cursor locked.
         [Fact]
         public void KeyboardPlay()
         {
@@ -73,7 +73,7 @@ namespace Tests
             Assert.InRange(P.x, -7.5f, -6f);
         }
 
-        // Job 3: the on-screen stick and the interact, hit, jump and build buttons.
+        // The on-screen stick and the interact, hit, jump and build buttons.
         [Fact]
         public void MobilePlay()
         {
@@ -101,7 +101,7 @@ namespace Tests
             Assert.DoesNotContain("[DeleteButton]", Screen());
         }
 
-        // Job 4: the camera turns with the mouse, follows the player and shakes when hurt.
+        // The camera turns with the mouse, follows the player and shakes when hurt.
         [Fact]
         public void TpsCamera()
         {
@@ -120,7 +120,7 @@ namespace Tests
             Assert.True(AdvancedTPSCamera.Instance.fCamShakeImpulse > 0.1f);
         }
 
-        // Job 5: needs fall and show on the bars; thirst at zero hurts; death shows Game Over with restart and quit.
+        // Needs fall and show on the bars; thirst at zero hurts; death shows Game Over with restart and quit.
         [Fact]
         public void SurvivalStats()
         {
@@ -150,7 +150,7 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        // Job 6: swim water refills thirst and switches to swimming; leaving switches back.
+        // Swim water refills thirst and switches to swimming; leaving switches back.
         [Fact]
         public void Swimming()
         {
@@ -164,7 +164,7 @@ namespace Tests
             Assert.False(PlayerController.Instance.isSwimming);
         }
 
-        // Job 7: pickups fly in; the coin bag adds coins.
+        // Pickups fly in; the coin bag adds coins.
         [Fact]
         public void Pickups()
         {
@@ -176,7 +176,7 @@ namespace Tests
             Assert.False(Has("CoinBag") || Has("Apple") || Has("Axe"));
         }
 
-        // Job 8: Tab opens the panel, tabs switch, drag moves, right/left click carries one, drag out drops.
+        // Tab opens the panel, tabs switch, drag moves, right/left click carries one, drag out drops.
         [Fact]
         public void InventoryPanel()
         {
@@ -209,7 +209,7 @@ namespace Tests
             Assert.DoesNotContain("InventoryPanel", Screen());
         }
 
-        // Job 9: hotbar keys equip and unequip a tool, eat food, start building.
+        // Hotbar keys equip and unequip a tool, eat food, start building.
         [Fact]
         public void HotbarKeys()
         {
@@ -230,7 +230,7 @@ namespace Tests
             Assert.Contains("BuildingModeHUD", Screen());
         }
 
-        // Job 10: double-click equips into hands, head and chest; armour counts; again unequips.
+        // Double-click equips into hands, head and chest; armour counts; again unequips.
         [Fact]
         public void Equipment()
         {
@@ -249,7 +249,7 @@ namespace Tests
             Assert.Equal(40f, Eq.GetArmorReduction());
         }
 
-        // Job 11: a tree warns without the axe; with it, it shows its health, falls, drops Wood and stays gone.
+        // A tree warns without the axe; with it, it shows its health, falls, drops Wood and stays gone.
         [Fact]
         public void Gathering()
         {
@@ -273,7 +273,7 @@ namespace Tests
             Assert.True(Has("Rock"));
         }
 
-        // Job 12: melee hurts a wild NPC and an enemy soldier until gone; the weapon wears.
+        // Melee hurts a wild NPC and an enemy soldier until gone; the weapon wears.
         [Fact]
         public void Melee()
         {

@@ -21,7 +21,7 @@ namespace Tests
 
         static Vector3 At(string name) => GameObject.Find(name).transform.position;
 
-        [Fact] // 13 Ranged: a shot uses one arrow and kills the WildNPC, one from the spawn hurts the Soldier; "No ammo!" without arrows
+        [Fact] // Ranged: a shot uses one arrow and kills the WildNPC, one from the spawn hurts the Soldier; "No ammo!" without arrows
         public void Ranged()
         {
             Start("mouse -300 0", "press E", "slot merchant 11", "slot merchant 4", "slot merchant 4", "press Escape", "mouse 1200 0", "press 3",
@@ -35,7 +35,7 @@ namespace Tests
             Assert.Contains("WarningText: No ammo!", s);
         }
 
-        [Fact] // 14 Crafting: a recipe uses its ingredients and adds its result; one short of them is off
+        [Fact] // Crafting: a recipe uses its ingredients and adds its result; one short of them is off
         public void Crafting()
         {
             Start("mouse -300 0", "press E", "slot merchant 0", "slot merchant 0", "slot merchant 1", "press Tab", "button Tab_Crafting");
@@ -48,7 +48,7 @@ namespace Tests
             Assert.Equal(1, N(ItemType.Stone));
         }
 
-        [Fact] // 15 Building: snapped valid ghost, placing uses one wall, the same spot is refused, hover and delete, cancel
+        [Fact] // Building: snapped valid ghost, placing uses one wall, the same spot is refused, hover and delete, cancel
         public void Building()
         {
             Start("mouse -300 0", "press E", "slot merchant 2", "slot merchant 2", "press Escape", "press 3", "run 0.2");
@@ -67,7 +67,7 @@ namespace Tests
             Assert.DoesNotContain("BuildingModeHUD", Do("press X", "screen"));
         }
 
-        [Fact] // 16 Chest: items go in and out by drag, double-click and the pickup cursor
+        [Fact] // Chest: items go in and out by drag, double-click and the pickup cursor
         public void Chest()
         {
             Start("press E");
@@ -89,7 +89,7 @@ namespace Tests
             Assert.Null(c.slots[2]);
         }
 
-        [Fact] // 17 Merchant: buying takes coins and adds the item, short coins warn, selling pays
+        [Fact] // Merchant: buying takes coins and adds the item, short coins warn, selling pays
         public void Merchant()
         {
             Start("mouse -300 0", "press E", "slot merchant 0");
@@ -103,7 +103,7 @@ namespace Tests
             Assert.Equal(49, Coins);
         }
 
-        [Fact] // 18 Door: E opens and closes it, at most once a second; shut, it stops the player again
+        [Fact] // Door: E opens and closes it, at most once a second; shut, it stops the player again
         public void Door()
         {
             Boot(G);
@@ -122,7 +122,7 @@ namespace Tests
             Assert.True(At("Player").z < 1.3f);
         }
 
-        [Fact] // 19 Day and night: at sunset the clock, sky and lamp turn to night; Sleep skips to the next morning
+        [Fact] // Day and night: at sunset the clock, sky and lamp turn to night; Sleep skips to the next morning
         public void DayNight()
         {
             Boot(G);
@@ -137,7 +137,7 @@ namespace Tests
             Assert.DoesNotContain("Lamp", Do("run 0.2", "screen").Split("lights:")[1].Split('\n')[0]);
         }
 
-        [Fact] // 23 Spread: sunset throws one of the GainScript prefabs up as a pickup, which lands on the ground
+        [Fact] // Spread: sunset throws one of the GainScript prefabs up as a pickup, which lands on the ground
         public void Spread()
         {
             Boot(G);
@@ -151,7 +151,7 @@ namespace Tests
             Assert.Equal(0.2f, g.transform.position.y, 0.05f);
         }
 
-        [Fact] // 20 Save and Continue: pause-menu save, quit, Continue brings the game back
+        [Fact] // Save and Continue: pause-menu save, quit, Continue brings the game back
         public void SaveContinue()
         {
             Start("mouse -300 0", "press E", "slot merchant 0", "press Escape", "hold D", "run 0.5", "release D");
@@ -167,7 +167,7 @@ namespace Tests
             Assert.Contains("CoinText: 47", Screen());
         }
 
-        [Fact] // 21 Pause: Escape closes a panel first, then pauses; options swap with the pause panel; Escape resumes
+        [Fact] // Pause: Escape closes a panel first, then pauses; options swap with the pause panel; Escape resumes
         public void Pause()
         {
             Boot(G);
@@ -184,7 +184,7 @@ namespace Tests
             Assert.Equal(1f, Time.timeScale);
         }
 
-        [Fact] // 22 Prompts and notices: the interact prompt faces the chest only; the tree and rock warn; warning and pickup text hide after 2 s
+        [Fact] // Prompts and notices: the interact prompt faces the chest only; the tree and rock warn; warning and pickup text hide after 2 s
         public void Prompts()
         {
             Boot(G);

@@ -41,7 +41,7 @@ namespace Tests
             cc.enabled = true;
         }
 
-        // Job 24: creator steps change the body, frame it, turn, hide with F2, and "Vstupit do sveta" frees movement.
+        // Creator steps change the body, frame it, turn, hide with F2, and "Vstupit do sveta" frees movement.
         [Fact]
         public void Creator()
         {
@@ -74,7 +74,7 @@ namespace Tests
             Assert.True(Pos.z > 1.5f);
         }
 
-        // Job 25: camera-relative walk, sprint and jump; falling off the edge returns; animator speed, grounded, female controller.
+        // Camera-relative walk, sprint and jump; falling off the edge returns; animator speed, grounded, female controller.
         [Fact]
         public void Movement()
         {
@@ -100,9 +100,9 @@ namespace Tests
             Assert.InRange(Pos.y, -.3f, .3f);
         }
 
-        // Job 26: needs drain and show; V drinks, B eats, each says so or that there is none.
+        // Needs drain and show; V drinks, B eats, each says so or that there is none.
         [Fact]
-        public void NeedsJob()
+        public void DrinkAndEat()
         {
             Enter();
             Assert.Contains("box: VODA  100 / 100 / texture: 208x4 / box: JEDLO  100 / 100", Screen());
@@ -118,7 +118,7 @@ namespace Tests
             Assert.Contains("V inventari nemas jedlo", Do("press B", "screen"));
         }
 
-        // Job 27: at the spring E drinks, F fills until full, G blocks and the level drains until refused, G again refills.
+        // At the spring E drinks, F fills until full, G blocks and the level drains until refused, G again refills.
         [Fact]
         public void Water()
         {
@@ -143,7 +143,7 @@ namespace Tests
             Assert.True(fall.activeSelf);
         }
 
-        // Jobs 28, 29: the damage zone drains the shown HP; rest at the bed is refused after damage, later heals fully.
+        // The damage zone drains the shown HP; rest at the bed is refused after damage, later heals fully.
         [Fact]
         public void ZoneAndRest()
         {
@@ -163,7 +163,7 @@ namespace Tests
             Assert.Contains("Sily su obnovene", Screen());
         }
 
-        // Job 30: eating moves the right forearm for the eat's time.
+        // Eating moves the right forearm for the eat's time.
         [Fact]
         public void ArmPose()
         {
