@@ -207,8 +207,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Exception inner = e.InnerException ?? e;
-                Console.Error.WriteLine(inner);
+                Console.Error.WriteLine(e.InnerException ?? e);
             }
             return true;
         }
@@ -271,15 +270,15 @@ namespace UnityEngine
                     foreach (Coroutine o in routines.ToArray()) if (o.wait == co && !o.done) Advance(o);
                     return;
                 }
-                object y = e.Current;
-                if (y is IEnumerator nested)
+                object yielded = e.Current;
+                if (yielded is IEnumerator nested)
                 {
                     co.stack.Push(nested);
                     continue;
                 }
-                co.wait = y;
+                co.wait = yielded;
                 co.frame = Time.frameCount;
-                if (y is WaitForSeconds w) co.until = Time.timeD + w.seconds;
+                if (yielded is WaitForSeconds w) co.until = Time.timeD + w.seconds;
                 return;
             }
         }

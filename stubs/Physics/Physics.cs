@@ -178,7 +178,7 @@ namespace UnityEngine
             return moved;
         }
 
-        // Frame order step 4. Nothing moves while the game is paused (timeScale 0), as in Unity.
+        // Nothing moves while the game is paused (timeScale 0), as in Unity.
         internal static void Step(float dt)
         {
             if (dt <= 0f) return;

@@ -30,7 +30,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         // Every Animator made, dropped once destroyed; StepAll walks this instead of the scene.
-        static readonly List<Animator> live = new List<Animator>();
+        static readonly List<Animator> animators = new List<Animator>();
         readonly Dictionary<int, float> floats = new Dictionary<int, float>();
         readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
         readonly Dictionary<HumanBodyBones, Transform> bones = new Dictionary<HumanBodyBones, Transform>();
@@ -39,7 +39,7 @@ namespace UnityEngine
         RuntimeAnimatorController.Clip clip;
         float clipTime;
 
-        public Animator() { live.Add(this); }
+        public Animator() { animators.Add(this); }
 
         public float speed { get; set; } = 1f;
         public bool applyRootMotion { get; set; }
@@ -101,8 +101,8 @@ namespace UnityEngine
         /// Animator's GameObject; a clip ends at its length.
         internal static void StepAll(float deltaTime)
         {
-            live.RemoveAll(a => a == null);
-            foreach (Animator a in live.ToArray())
+            animators.RemoveAll(a => a == null);
+            foreach (Animator a in animators.ToArray())
             {
                 // Like Unity's, an active Animator writes its pose every frame, before LateUpdate's
                 // additions; the stand-in's pose is the rig's rest pose.

@@ -45,15 +45,15 @@ namespace UnityEngine
         public float volume = 1f;
         public bool loop;
         bool playing;
-        float started;
+        float startTime;
 
         /// Sound runs in real time, so a clip ends after its length of unscaled time unless it loops.
-        public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime < started + clip.length);
+        public bool isPlaying => playing && clip != null && (loop || Time.unscaledTime < startTime + clip.length);
 
         public void Play()
         {
             playing = clip != null;
-            started = Time.unscaledTime;
+            startTime = Time.unscaledTime;
         }
 
         public void Stop() => playing = false;
