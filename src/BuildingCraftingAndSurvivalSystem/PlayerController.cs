@@ -164,7 +164,7 @@ namespace BuildingCraftingAndSurvivalSystem
             // distance.
             if (Physics.Raycast(
                     AdvancedTPSCamera.Instance.mainCamera.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f)),
-                    out RaycastHit hit, 100f, (int)InteractableLayers) &&
+                    out RaycastHit hit, 100f, InteractableLayers) &&
                 hit.transform.CompareTag("Interactable"))
             {
                 // Distance is measured to the object's pivot, not to the ray hit point, so large
@@ -459,7 +459,7 @@ namespace BuildingCraftingAndSurvivalSystem
             // Anything farther away falls back to a point straight ahead of the body.
             if (Physics.Raycast(
                     cam.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f)),
-                    out RaycastHit camHit, HitRange * 2f, (int)HittableLayers))
+                    out RaycastHit camHit, HitRange * 2f, HittableLayers))
             {
                 aimPoint = camHit.point;
             }
@@ -522,7 +522,7 @@ namespace BuildingCraftingAndSurvivalSystem
             if (!_isHitting) return;
 
             float damage = PlayerEquipment.Instance != null
-                ? PlayerEquipment.Instance.GetDamageBonus()
+                ? PlayerEquipment.Instance.GetAttackDamage()
                 : 5f;
 
             // --- Raycast 2: direct line from player to aim point (set in HitRoutine) ---
@@ -682,7 +682,7 @@ namespace BuildingCraftingAndSurvivalSystem
             // rather than an input action.
             if (Physics.Raycast(
                     AdvancedTPSCamera.Instance.mainCamera.ScreenPointToRay(new Vector3(Screen.width / 2f, Screen.height / 2f, 0f)),
-                    out RaycastHit hit, 100f, (int)InteractableLayers) &&
+                    out RaycastHit hit, 100f, InteractableLayers) &&
                 hit.transform.CompareTag("Interactable"))
             {
                 float dist = Vector3.Distance(transform.position, hit.transform.position);

@@ -194,7 +194,7 @@ namespace BuildingCraftingAndSurvivalSystem
         }
 
         // Returns the attack damage of the right-hand item
-        public float GetDamageBonus()
+        public float GetAttackDamage()
         {
             // Melee weapon in right hand only
             if (!equippedRightHandType.HasValue) return 5f; // base punch damage
