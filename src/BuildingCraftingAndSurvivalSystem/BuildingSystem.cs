@@ -491,10 +491,10 @@ namespace BuildingCraftingAndSurvivalSystem
                 return;
 
             Vector3 pos = _hoveredPlaceable.transform.position;
-            string pn = _hoveredPlaceable.prefabName;
+            string prefabName = _hoveredPlaceable.prefabName;
             // Save entries match by prefab name and a 0.5 m radius. With a 1 m grid, neighbours
             // stay outside it, but two same-named objects closer than 0.5 m would both be removed.
-            PlacedObjects.RemoveAll(d => d.prefabName == pn && Vector3.Distance(d.position, pos) < 0.5f);
+            PlacedObjects.RemoveAll(d => d.prefabName == prefabName && Vector3.Distance(d.position, pos) < 0.5f);
 
             // Destroy takes effect at the end of the frame, so the object is hidden now and this
             // frame's hover check (after a mobile button click) cannot pick it up again.

@@ -149,12 +149,12 @@ namespace BuildingCraftingAndSurvivalSystem
             currenttime = TimeSpan.FromSeconds(time);
             // The first two colon-separated fields of the TimeSpan text give hours and minutes,
             // shown as "HH:MM".
-            string[] temp = currenttime.ToString().Split(new char[] { ':' });
+            string[] timeParts = currenttime.ToString().Split(new char[] { ':' });
 
-            _minutes = Convert.ToInt32(temp[1]);
-            _hour = Convert.ToInt32(temp[0]);
+            _minutes = Convert.ToInt32(timeParts[1]);
+            _hour = Convert.ToInt32(timeParts[0]);
 
-            timetext.text = temp[0] + ":" + temp[1];
+            timetext.text = timeParts[0] + ":" + timeParts[1];
             if (sunRotateDuringTheDay)
                 SunTransform.rotation = Quaternion.Euler(new Vector3(((time - 21600) / 86400) * 360, 0, 0));
 

@@ -53,7 +53,6 @@ namespace BuildingCraftingAndSurvivalSystem
             if (!_movingToPlayer || _playerTransform == null) return;
 
             // Move toward player
-            Vector3 dir = (_playerTransform.position + Vector3.up*1f - transform.position).normalized;
             // The target is one unit above the player's pivot, and the same point is used for the
             // distance check.
             transform.position = Vector3.MoveTowards(transform.position, _playerTransform.position+Vector3.up*1f, moveSpeed * Time.deltaTime);

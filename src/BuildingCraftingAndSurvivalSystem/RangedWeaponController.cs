@@ -116,10 +116,10 @@ namespace BuildingCraftingAndSurvivalSystem
             var spawnT = projectileSpawnPoint;            
             if (spawnT == null)
             {
-                var sp = GetComponentsInChildren<Transform>(true);
+                var children = GetComponentsInChildren<Transform>(true);
                 // Without an assigned spawn point, a child named exactly "ProjectileSpawnPoint" is
                 // searched, inactive ones included, then the weapon itself is used.
-                foreach (var t in sp) if (t.name == "ProjectileSpawnPoint") { spawnT = t; break; }
+                foreach (var t in children) if (t.name == "ProjectileSpawnPoint") { spawnT = t; break; }
             }
             if (spawnT == null) spawnT = transform;
             var mainCam = Camera.main;

@@ -64,8 +64,7 @@ public class ResourceNode : MonoBehaviour
         // With requiresTool, a null usedTool also fails the check.
         if (requiresTool && usedTool != requiredTool)
         {
-            string nm = requiredTool.ToString();
-            UIManager.Instance?.ShowWarning("For This " + nm + " is required!");
+            UIManager.Instance?.ShowWarning("For This " + requiredTool.ToString() + " is required!");
             return;
         }
 
