@@ -89,10 +89,10 @@ namespace Evmenia.Survival
         {
             if (surface != null)
             {
-                // Despite its name this is the world position; only its y is replaced.
-                var localPosition = surface.position;
-                localPosition.y = Mathf.Lerp(emptyLevel, fullLevel, waterAmount);
-                surface.position = localPosition;
+                // Only the world position's y is replaced.
+                var surfacePosition = surface.position;
+                surfacePosition.y = Mathf.Lerp(emptyLevel, fullLevel, waterAmount);
+                surface.position = surfacePosition;
                 // The surface is hidden near empty so it does not show a thin layer at emptyLevel.
                 surface.gameObject.SetActive(waterAmount > .015f);
             }
