@@ -16,7 +16,7 @@ namespace BuildingCraftingAndSurvivalSystem
 
         // Throws if prefabs is empty.
         GameObject spawn = Instantiate(
-            prefabs[Random.Range(0, prefabs.Count)],
+            prefabs[rnd],
             transform.position + Vector3.up ,
             Quaternion.identity
         );
